@@ -1,0 +1,33 @@
+using UnityEngine;
+
+////////////////////////////////////////////////////////////////////////////
+//
+// ActorStateHazardIdle
+//
+////////////////////////////////////////////////////////////////////////////
+public class ActorStateHazardIdle : ActorState
+{
+    //---------------------------------------------------------------
+    public ActorStateHazardIdle()
+    {
+    }
+
+    //---------------------------------------------------------------
+    public override void OnStateEnter(LbEventID eventID, LbEventData data)
+    {
+    }
+
+    //---------------------------------------------------------------
+    public override void OnStateUpdate()
+    {
+        if (GameControl.Board().IsBoardModeSet(Game.BoardMode.ZoneScroll) == true)
+        {
+            QueueInternalEvent(LbEventID.ZoneScrollBegin);
+        }
+    }
+
+    //---------------------------------------------------------------
+    public override void OnStateExit(LbEventID eventID, LbEventData data)
+    {
+    }
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+////////////////////////////////////////////////////////////////////////////
+//
+// ActorStateHitReact
+//
+////////////////////////////////////////////////////////////////////////////
+public class ActorStateHitReact : ActorState
+{
+    //---------------------------------------------------------------
+    public ActorStateHitReact()
+    {
+    }
+
+    //---------------------------------------------------------------
+    public override void OnStateEnter(LbEventID eventID, LbEventData data)
+    {
+        Actor actor = GetActor();
+        actor.OnDamaged();
+        actor.mAnimSequencer.TriggerBool("DoHitReact", true, GameAnimSequencer.Mode.Default);
+    }
+
+    //---------------------------------------------------------------
+    public override void OnStateUpdate()
+    {
+        Actor actor = GetActor();
+
+        if (actor.mAnimSequencer.HasAnimStateFinished() == true)
+        {
+            QueueInternalEvent(LbEventID.Exit);
+        }
+    }
+
+    //---------------------------------------------------------------
+    public override void OnStateExit(LbEventID eventID, LbEventData data)
+    {
+        Actor actor = GetActor();
+        actor.mAnimSequencer.ClearTrigger("DoHitReact");
+    }
+}

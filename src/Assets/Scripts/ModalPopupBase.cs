@@ -1,0 +1,10 @@
+public class ModalPopupBase : WidgetBase
+{
+	public override bool IsModal
+	{
+		get
+		{
+			return true;
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class SizePanelToScreenDimensions : MonoBehaviour
+{
+    void Awake()
+    {
+        UIPanel panel = GetComponent<UIPanel>();
+
+        if(panel == null)
+        {
+            return;
+        }
+
+        panel.baseClipRegion = new Vector4(panel.baseClipRegion.x, 
+            panel.baseClipRegion.y, UIUtil.GetFixedUiWidth(), UIUtil.GetFixedUiHeight());
+    }
+}

@@ -1,0 +1,6 @@
+public class ScreenContext
+{
+	public int SelectedLevelIndex { get; set; }
+
+	public bool JustClearedGate { get; set; }
+}

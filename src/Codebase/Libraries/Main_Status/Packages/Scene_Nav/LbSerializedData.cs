@@ -1,0 +1,9 @@
+using System;
+
+public sealed class LbSerializedData : Attribute
+{
+}
+
+public sealed class LbSerializedDataReadOnly : Attribute
+{
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class GridTileStateBase : TileStateBase
+{
+	protected	GridTile	parentGridTile;
+
+	public GridTile		GetGridTile()
+	{
+		if ( parentGridTile == null )
+		{
+			parentGridTile = LbUtil.GetComponentInParents<GridTile>( mParentMachine.gameObject ) as GridTile;
+		}
+		return parentGridTile;
+	}
+
+	public override void OnStateInitialize()
+	{
+		GetGridTile();
+	}
+}

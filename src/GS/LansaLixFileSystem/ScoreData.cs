@@ -1,0 +1,12 @@
+namespace LansaLix.FileSystem
+{
+    public class ScoreData
+    {
+        public ScoreData()
+        {
+        }
+
+        public int LevelIndex { get; set;}
+        public int Score { get; set; }
+    }
+}
