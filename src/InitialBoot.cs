@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using FullInspector;
 
     public class InitialBoot : MonoBehaviour
     {

@@ -1,6 +1,5 @@
 using System;
 using Game;
-using ParticlePlayground;
 using LansaLix;
 using LansaLix.FileSystem;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Game;
-using ParticlePlayground;
 using UnityEngine;
 
 public class ToolPurchasePopup : WidgetBase, IBackButtonResponder

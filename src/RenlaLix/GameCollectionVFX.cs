@@ -2,8 +2,6 @@ using UnityEngine;
 
 using PathologicalGames;
 
-using Data = CommonData;
-using Keys = CommonDataKeys;
 
 [AddComponentMenu("GamePlay Systems/MatchZ/Manager/GameCollectionVFX")]
 public class GameCollectionVFX : MonoBehaviour, ILbEventListener

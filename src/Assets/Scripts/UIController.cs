@@ -339,7 +339,7 @@ public class UIController : MonoSingleton<UIController>, ILbEventListener
         yield break;
     }
 
-    public IEnumerator FadeLoad(bool fadeIn, float time, Action onComplete = null)
+    public IEnumerator FadeLoad(bool fadeIn, float time = 0.3f, Action onComplete = null)
     {
         var loadScreenPanel = _loadScreen.GetComponent<UIPanel>();
         loadScreenPanel.alpha = fadeIn ? 0.0f : 1.0f;

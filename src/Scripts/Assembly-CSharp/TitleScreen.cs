@@ -40,7 +40,7 @@ public class TitleScreen : ScreenBase
         {
             AppConfig.Instance.AudioSystem.Play("ButtonPressAlt");
 
-            if (AppConfig.Instance.DataManager.LocalPlayerData.Avatar == PlayerData.AvatarType.Unknown)
+            if (AppConfig.Instance.DataManager.LocalPlayerData.Avatar == PlayerData.AvatarType.Unspecified)
             {
                 MonoSingleton<UIController>.Instance.GoToScreen<ChooseAvatarScreen>();
             }
@@ -95,7 +95,7 @@ public class TitleScreen : ScreenBase
         _socialButton.gameObject.SetActive(AppConfig.Instance.DataManager.SocialManager.CanLogin);
         if (AppConfig.Instance.DataManager.SocialManager.ShouldRequestServiceInstallation())
         {
-            AppConfig.Instance.DataManager.SocialManager.RequestServiceInstallation();
+            AppConfig.Instance.DataManager.SocialManager.RequestServiceInstallation(null);
         }
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using FullInspector;
 using LansaLix;
 using UnityEngine.Analytics;
 using LansaLix.FileSystem;
@@ -220,7 +219,7 @@ namespace LansaLix.IAP
                 try
                 {
                     AndroidReceiptUnibill receiptWrapper = Newtonsoft.Json.JsonConvert.DeserializeObject<AndroidReceiptUnibill>(item.receipt);
-                    Analytics.Transaction(item.definition.id, revenue, "USD", receiptWrapper.Receipt, receiptWrapper.Signature);
+                    UnityEngine.Analytics.Analytics.Transaction(item.definition.id, revenue, "USD", receiptWrapper.Receipt, receiptWrapper.Signature);
                 }
                 catch{}
 

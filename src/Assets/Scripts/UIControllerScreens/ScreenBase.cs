@@ -23,7 +23,7 @@ public class ScreenBase : MonoBehaviour, IBackButtonResponder
 		UIUtil.InjectLinkages(this);
 	}
 
-	public virtual void EnterScreen(ScreenContext context)
+	public virtual void EnterScreen(ScreenContext context = null)
 	{
 		AllButtonsEnabled = true;
 		if (_respondsToBackButton)

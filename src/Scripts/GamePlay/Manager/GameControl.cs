@@ -1,7 +1,6 @@
 using UnityEngine;
 using LansaLix;
 using System;
-using FullInspector;
 
 [AddComponentMenu( "GamePlay Systems/MatchZ/Manager/Game Control" )]
 public class GameControl : MonoSingleton<GameControl>, ILbEventListener

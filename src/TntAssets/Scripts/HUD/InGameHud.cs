@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using Game.InGame;
 using Holoville.HOTween;
 
 public class InGameHud : WidgetBase, IBackButtonResponder, ILbEventListener 

@@ -1,7 +1,5 @@
 using System;
-using Ash.Tweaking;
 using UnityEngine;
-using TbdGdLib.Utilities;
 using Collections = System.Collections;
 
 [AddComponentMenu("GamePlay Systems/TBDEngine/Actors/ActorEnemy")]
@@ -37,7 +35,7 @@ public class ActorEnemy : Actor
 
     public override void ChooseCurrentMood()
     {
-		if (mMoodDefault != Actor.Mood.None)
+		if (mMoodDefault != Actor.Mood.UNSPECIFIED)
 		{
 			mMood = mMoodDefault;
 		}
@@ -253,7 +251,7 @@ public class ActorEnemy : Actor
 	// NOTE: Actor class will call the appropriate base class so that class hierarchy is preserved
     public override void OnDamaged()
     {
-        GameVFX vfx = GameControl.GameVFX();
+        GameCollectionVFX vfx = GameControl.GameVFX();
         vfx.AttachVFX(this, GameCollectionVFX.ActorEffect.Damaged);
 
         base.OnDamaged();

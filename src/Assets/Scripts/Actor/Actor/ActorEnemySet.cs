@@ -1,8 +1,6 @@
 using System;
 using PathologicalGames;
 using UnityEngine;
-using Ash.Tweaking;
-using TbdGdLib.Utilities;
 using Collections = System.Collections;
 
 [AddComponentMenu("GamePlay Systems/TBDEngine/Actors/Enemy Set")]
@@ -87,7 +85,7 @@ public class EnemySet : GameCollection
     }
 
 
-    public ActorEnemy SpawnInstance(EnemySet.ID enemySetID, Vector3 position)
+    public ActorEnemy SpawnInstance(EnemySet.ID enemySetID, Vector3 position = default(Vector3))
     {
         Actor actorPrefab = null;
         ActorEnemy spawnedEnemey = null;

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Ash.Tweaking;
-using TbdGdLib.Utilities;
 using Collections = System.Collections;
 
 [AddComponentMenu("GamePlay Systems/MatchZ/Actors/ActorHero")]

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using Ash.Tweaking;
-using TbdGdLib.Utilities;
 using PathologicalGames;
 using Collections = System.Collections;
 
@@ -78,7 +76,7 @@ public class HeroSet : GameCollection
     }
 
 
-    public ActorHero SpawnInstance(HeroSet.ID heroSetID, Vector3 position)
+    public ActorHero SpawnInstance(HeroSet.ID heroSetID, Vector3 position = default(Vector3))
     {
         Actor actorPrefab = null;
         ActorHero spawnedHero = null;

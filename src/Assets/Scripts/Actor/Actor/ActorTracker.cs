@@ -1,5 +1,4 @@
 using UnityEngine;
-using TbdGdLib.Utilities;
 
 // ====================================================================================================================
 public class ActorTracker : LbManagedArray<Actor>

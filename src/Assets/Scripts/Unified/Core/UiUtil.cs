@@ -379,7 +379,7 @@ public static class UIUtil
     /// This is a complete hack around the fact that repeated playing of the button animations leaves it
     /// ina  bad state or something. Something goes wrong with the animation causing the next~ish animation
     /// to play but clear off the scale in a bad way. Resetting it back to "normal" works
-    public static void FixButtonAnimationState(GameObject root)
+    public static void FixButtonAnimationState(this GameObject root)
     {
         // Stop all the button animations
         var playAnims = root.GetComponentsInChildren<UIPlayAnimation>(true);

@@ -83,7 +83,7 @@ public class AnnouncementPopupWidget : ModalPopupBase, IBackButtonResponder
 		Show();
 	}
 
-	public void OpenPopup(string title, string[] announcements, bool hasConfirm, Action confirmCallback, bool hasCancel, Action cancelCallback)
+	public void OpenPopup(string title, string[] announcements, bool hasConfirm, Action confirmCallback, bool hasCancel = false, Action cancelCallback = null)
 	{
 		_titleLabel.text = title;
 		SetAnnouncementList(announcements);

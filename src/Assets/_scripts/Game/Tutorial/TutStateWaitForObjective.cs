@@ -1,5 +1,4 @@
 using System;
-using Core;
 
 public class TutStateWaitForObjective : TutStateBase
 {

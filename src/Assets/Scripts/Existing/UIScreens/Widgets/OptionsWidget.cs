@@ -70,7 +70,7 @@ public class OptionsWidget : WidgetBase, ILbEventListener
 				}
 			}
 
-			MonoSingleton<AppConfig>.Instance.DataManager.SaveLocalPlayer(forceImmediate: true);
+			MonoSingleton<AppConfig>.Instance.DataManager.SaveLocalPlayer(saveImmediate: true);
 		};
 		UIEventListener.Get(_muteSfxButton.gameObject).onClick += delegate(GameObject go)
 		{
@@ -80,7 +80,7 @@ public class OptionsWidget : WidgetBase, ILbEventListener
 			MonoSingleton<AppConfig>.Instance.AudioSystem.Play("ButtonPress");
 			SetMuteOverlayState();
 
-			MonoSingleton<AppConfig>.Instance.DataManager.SaveLocalPlayer(forceImmediate: true);
+			MonoSingleton<AppConfig>.Instance.DataManager.SaveLocalPlayer(saveImmediate: true);
 		};
 		UIEventListener.Get(_quitButton.gameObject).onClick += delegate(GameObject go)
 		{
@@ -198,7 +198,7 @@ public class OptionsWidget : WidgetBase, ILbEventListener
 		if (_hasAnyActionBeenMadeThisLevel)
 		{
 			MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.LoseLevel(MonoSingleton<LevelData>.Instance.level);
-			MonoSingleton<AppConfig>.Instance.DataManager.SaveLocalPlayer(forceImmediate: false);
+			MonoSingleton<AppConfig>.Instance.DataManager.SaveLocalPlayer(saveImmediate: false);
 		}
 
 		MonoSingleton<LbEventSys>.Instance.Broadcast(LbEventID.CtrlQuit, new LbEventData() { miParam0 = MonoSingleton<LevelData>.Instance.level });

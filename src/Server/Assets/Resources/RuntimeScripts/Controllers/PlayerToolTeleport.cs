@@ -1,4 +1,3 @@
-using Bolt;
 using Game;
 
 // Add this component to a player's hero as a tool.

@@ -4,10 +4,10 @@ namespace LansaLix.Social
 	{
 		private readonly string _firstNameField;
 
-		public SocialFriendGeneric(string userId, string firstFirstName, string lastName, bool hasApp)
+		public SocialFriendGeneric(string userId, string firstName, string lastName, bool hasApp = false)
 		{
 			UserId = userId;
-			_firstNameField = firstFirstName;
+			_firstNameField = firstName;
 			LastName = lastName;
 			HasAppInstalled = hasApp;
 		}

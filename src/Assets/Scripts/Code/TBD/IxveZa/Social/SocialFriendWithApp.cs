@@ -6,12 +6,12 @@ namespace LansaLix.Social
 {
 	public class SocialFriendWithApp : SocialFriendGeneric
 	{
-		public SocialFriendWithApp(string userId, string name, string lastName, int highestLevelCompleted, List<int> levelScores, List<int> levelStars, Texture profilePicture)
-			: base(userId, name, lastName, hasApp: true)
+		public SocialFriendWithApp(string userId, string firstName, string lastName, int highestCompletedLevel, List<int> scores, List<int> stars, Texture profilePicture)
+			: base(userId, firstName, lastName, hasApp: true)
 		{
-			HighestLevelCompleted = highestLevelCompleted;
-			LevelScores = levelScores;
-			LevelStars = levelStars;
+			HighestLevelCompleted = highestCompletedLevel;
+			LevelScores = scores;
+			LevelStars = stars;
 			ProfilePicture = profilePicture;
 		}
 

@@ -44,7 +44,7 @@ public class NeedMoreCurrencyPopup : WidgetBase, IBackButtonResponder
 		_descriptionLabel.text = string.Format(Localization.Get("TXTID_DIALOG_NEED_CURRENCY_BODY"), coinsNeeded);
 		
 		CurrencyPackTuningData packBeingOffered = AppConfig.Instance.DataManager.CurrencyData.GetCheapestCurrencyPackForAmount(coinsNeeded);
-		if (packBeingOffered.Size != CurrencyTuningData.CurrencyPackSize.INVALID)
+		if (packBeingOffered.Size != CurrencyTuningData.CurrencyPackSize.None)
 		{
 			_currencyAmountLabel.text = string.Format("+{0}", packBeingOffered.Amount.ToString());
 			_currencyPriceLabel.text = AppConfig.Instance.IAPManager.GetCurrencyPackCost(packBeingOffered.Size);

@@ -1,9 +1,8 @@
-using Bolt;
 
 // - - -  Base State - - -
-public class BoardStateBase : Bolt.LbState
+public class BoardStateBase : LbState
 {
-	public override void OnStateEnter(Bolt.LbEventID eventID, Bolt.LbEventData data)
+	public override void OnStateEnter(LbEventID eventID, LbEventData data)
 	{
 	}
 
@@ -11,7 +10,7 @@ public class BoardStateBase : Bolt.LbState
 	{
 	}
 
-	public override void OnStateExit(Bolt.LbEventID eventID, Bolt.LbEventData data)
+	public override void OnStateExit(LbEventID eventID, LbEventData data)
 	{
 	}
 }
@@ -54,7 +53,7 @@ public class BoardStatePopulate : BoardStateBase
 {
 	public override void OnStateEnter(LbEventID eventID, LbEventData data)
 	{
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 		if (eventID == LbEventID.CtrlRestartPlay) {
 			board.RespawnAllGameTiles();
 		}
@@ -82,7 +81,7 @@ public class BoardStateReshuffle : BoardStateBase
 		MonoSingleton<AppConfig>.Instance.AudioSystem.Play("TileClear");
 
 		// Track center-of-reshuffle gridtile.
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 		GridTile pivot = board.GetGridTileAtGPos(0, 0);
 		if (eventID == LbEventID.BoardReshuffle && data != null) {
 			pivot = board.GetGridTileAtGPos(data.miParam0, data.miParam1);
@@ -106,7 +105,7 @@ public class BoardStateReshuffle : BoardStateBase
 		// After enough time has elapsed and all shuffling tiles 
 		// have completed their motion, randomize the gameboard
 		// and exit this state.
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 		if (board.CountShufflingGameTiles() == 0) {
 			if (System.DateTime.Now > exitTime) {
 				board.ShuffleGameBoard();
@@ -238,7 +237,7 @@ public class BoardStateZoneTeleport : BoardStateBase
 
 public class BoardStateWaitingForTileSelect : BoardStateBase
 {
-	public override void OnStateEnter(Bolt.LbEventID eventID, Bolt.LbEventData data)
+	public override void OnStateEnter(LbEventID eventID, LbEventData data)
 	{
 		GameControl.Board().SetBoardMode(Game.BoardMode.PlayInProgress, true);
 	}
@@ -246,7 +245,7 @@ public class BoardStateWaitingForTileSelect : BoardStateBase
 	public override void OnStateUpdate()
 	{
 		// Bypass standard gesture timing resolution, straight to touch input.
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 		board.OnUpdateGameBoard();
 
 		LbInput.tControlMapping rInput;
@@ -275,7 +274,7 @@ public class BoardStateWaitingForTileSelect : BoardStateBase
 
 public class BoardStateWaitingForPlayerTool : BoardStateBase
 {
-	public override void OnStateEnter(Bolt.LbEventID eventID, Bolt.LbEventData data)
+	public override void OnStateEnter(LbEventID eventID, LbEventData data)
 	{
 	}
 
@@ -339,13 +338,13 @@ public class BoardStateFinishPlaying : BoardStateBase
 	protected int					mMaxTriggered;
 	protected Tile.MotionType		mDirTriggered = Tile.MotionType.Horizontal;
 
-	public override void OnStateEnter(Bolt.LbEventID eventID, Bolt.LbEventData data)
+	public override void OnStateEnter(LbEventID eventID, LbEventData data)
 	{
 		// Better safe than sorry on people wandering about in a not-always-playthrough mode.
 		mMaxTriggered = 1;
 		GameControl.Board().SetBoardMode(Game.BoardMode.PlayIsWrappingUp, true);
 
-		Objectives goals = GameControl.Objectives();
+		GameObjective goals = GameControl.Objectives();
 
 		if (goals.HasFailedObjectives() || !goals.HasCompletedPrimaryObjectives()) {
 			mStatus = Status.Finalize;
@@ -371,7 +370,7 @@ public class BoardStateFinishPlaying : BoardStateBase
 	public override void OnStateUpdate()
 	{
 		// Continue updating board visuals while waiting for bonus to finish.
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 		board.OnUpdateGameBoard();
 
 		switch (mStatus)
@@ -478,7 +477,7 @@ public class BoardStateFinishPlaying : BoardStateBase
 		}
 
 		// Choose a tileset for spawning the bonus combo tile.
-		if (MonoSingleton<Bolt.LevelData>.Instance.GetTileSet().FindTileSetID(Tile.Type.ComboLineBomb, Tile.MatchType.UNCLASSIFIED, out mBonusTileSetID)) {
+		if (MonoSingleton<LevelData>.Instance.GetTileSet().FindTileSetID(Tile.Type.ComboLineBomb, Tile.MatchType.UNCLASSIFIED, out mBonusTileSetID)) {
 			return true;
 		}
 		return false;
@@ -514,10 +513,10 @@ public class BoardStateFinishPlaying : BoardStateBase
 	{
 		bool newlyTriggered = false;
 
-		int colFirst = MonoSingleton<Bolt.LevelData>.Instance.ColumnVisibleFirst();
-		int colLast = MonoSingleton<Bolt.LevelData>.Instance.ColumnVisibleLast();
-		int rowFirst = MonoSingleton<Bolt.LevelData>.Instance.RowVisibleFirst();
-		int rowLast = MonoSingleton<Bolt.LevelData>.Instance.RowVisibleLast();
+		int colFirst = MonoSingleton<LevelData>.Instance.ColumnVisibleFirst();
+		int colLast = MonoSingleton<LevelData>.Instance.ColumnVisibleLast();
+		int rowFirst = MonoSingleton<LevelData>.Instance.RowVisibleFirst();
+		int rowLast = MonoSingleton<LevelData>.Instance.RowVisibleLast();
 		for (int x = colFirst; x <= colLast; ++x) {
 			for (int y = rowFirst; y <= rowLast; ++y) {
 
@@ -550,7 +549,7 @@ public class BoardStateIdle : BoardStateBase
 {
 	protected LbUtilTimer mTimer = new LbUtilTimer();
 
-	public override void OnStateEnter(Bolt.LbEventID eventID, Bolt.LbEventData data)
+	public override void OnStateEnter(LbEventID eventID, LbEventData data)
 	{
 		GameControl.Board().SetBoardMode(Game.BoardMode.PlayInProgress, true);
 		mTimer.SetExpireDuration(GameControl.Board().TileMatchHintTimeInitial);
@@ -558,7 +557,7 @@ public class BoardStateIdle : BoardStateBase
 
 	public override void OnStateUpdate()
 	{
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 
 		if (board.IsInputPausedForTileSelect()) {
 			QueueInternalEvent(LbEventID.BoardWaitTileSelectBegin, null);
@@ -595,7 +594,7 @@ public class BoardStateIdle : BoardStateBase
 
 				if (board.AllowInputAtGPos(rSelected.mGPos, LbInput.eGesture.Pressed)) {
 
-					if (MonoSingleton<Bolt.LevelData>.Instance.mbAllowSurvivorDragging) {
+					if (MonoSingleton<LevelData>.Instance.mbAllowSurvivorDragging) {
 
 						// Move the player hero when the pressed tile is a valid destination.
 						ActorHero hero = GameControl.ZoneManager().GetPlayerHero();
@@ -630,14 +629,14 @@ public class BoardStateTileSelected : BoardStateBase
 {
 	private UnityEngine.Vector2 mDragDelta = new UnityEngine.Vector2();
 
-	public override void OnStateEnter(Bolt.LbEventID eventID, Bolt.LbEventData data)
+	public override void OnStateEnter(LbEventID eventID, LbEventData data)
 	{
 		GameControl.Board().SetBoardMode(Game.BoardMode.PlayInProgress, true);
 	}
 
 	public override void OnStateUpdate()
 	{
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 		board.OnUpdateGameBoard();
 
 		bool exit = true;
@@ -696,7 +695,7 @@ public class BoardStateTileSelected : BoardStateBase
 
 	public override void OnStateExit(LbEventID eventID, LbEventData data)
 	{
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 		board.SetBoardMode(Game.BoardMode.PlayInProgress, false);
 	}
 }
@@ -711,7 +710,7 @@ public class BoardStateEvaluateMove : BoardStateBase
 
 	public override void OnStateUpdate()
 	{
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 
 		GridTile src = board.GetSelectedGridTile();
 		if (src == null) {
@@ -766,7 +765,7 @@ public class BoardStateEvaluateMove : BoardStateBase
 
 	public override void OnStateExit(LbEventID eventID, LbEventData data)
 	{
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 		board.SetBoardMode(Game.BoardMode.PlayInProgress, false);
 	}
 }
@@ -774,7 +773,7 @@ public class BoardStateEvaluateMove : BoardStateBase
 
 public class BoardStateActorSelected : BoardStateBase
 {
-	public override void OnStateEnter(Bolt.LbEventID eventID, Bolt.LbEventData data)
+	public override void OnStateEnter(LbEventID eventID, LbEventData data)
 	{
 		GameControl.Board().SetBoardMode(Game.BoardMode.PlayInProgress, true);
 	}
@@ -785,7 +784,7 @@ public class BoardStateActorSelected : BoardStateBase
 
 	public override void OnStateExit(LbEventID eventID, LbEventData data)
 	{
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 		board.SetBoardMode(Game.BoardMode.PlayInProgress, false);
 		board.ClearSelectedPathHighlight();
 	}
@@ -794,14 +793,14 @@ public class BoardStateActorSelected : BoardStateBase
 
 public class BoardStateEvaluateActorMove : BoardStateBase
 {
-	public override void OnStateEnter(Bolt.LbEventID eventID, Bolt.LbEventData data)
+	public override void OnStateEnter(LbEventID eventID, LbEventData data)
 	{
 		GameControl.Board().SetBoardMode(Game.BoardMode.PlayInProgress, true);
 	}
 
 	public override void OnStateUpdate()
 	{
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 
 		Actor src = board.GetSelectedActor();
 		if (src != null) {
@@ -813,7 +812,7 @@ public class BoardStateEvaluateActorMove : BoardStateBase
 
 	public override void OnStateExit(LbEventID eventID, LbEventData data)
 	{
-		Game.BoardManager board = GameControl.Board();
+		BoardManager board = GameControl.Board();
 		board.SetBoardMode(Game.BoardMode.PlayInProgress, false);
 	}
 }

@@ -76,12 +76,12 @@ public class BoardZoneFallingHazards : BoardZone
 		return superValue;
 	}
 
-	public override bool NotifyEvent(Bolt.LbEventID eventID, Bolt.LbEventData data)
+	public override bool NotifyEvent(LbEventID eventID, LbEventData data)
 	{
 		switch (eventID)
 		{
-		case Bolt.LbEventID.DropTileDespawned:
-			Game.BoardManager board = GameControl.Board();
+		case LbEventID.DropTileDespawned:
+			BoardManager board = GameControl.Board();
 			DropTile hazard = board.GetDropTileAtGPos(data.miParam0, data.miParam1);
 			if (hazard != null && hazard.IsAutoDestructing()) {
 				mbHazardHitBottom = true;
@@ -95,6 +95,6 @@ public class BoardZoneFallingHazards : BoardZone
 	{
 		base.Start();
 
-		MonoSingleton<Bolt.LbEventSys>.Instance.AddListener(this, Bolt.LbEventID.DropTileDespawned);
+		MonoSingleton<LbEventSys>.Instance.AddListener(this, LbEventID.DropTileDespawned);
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using Game;
-using GameDB;
 using UnityEngine;
 
 [AddComponentMenu("GamePlay Systems/TBDEngine/Manager/Score Manager")]
@@ -146,7 +145,7 @@ public class GameScore : MonoBehaviour, ILbEventListener
 			EventTile eventTile = data.AsType<EventTile>();
 			if (eventTile != null && eventTile.mGameTile != null)
 			{
-				if (eventTile.mAward >= MatchTracker.AWARD_HORIZ_VERT_COMBO && eventTile.mAward <= MatchTracker.AWARD_FIVE_CASCADE_SPECIAL_TNT)
+				if (eventTile.mAward >= Game.MatchAward.x4 && eventTile.mAward <= Game.MatchAward.RainbowBomb)
 				{
 					IncMultiplier();
 				}

@@ -1,0 +1,25 @@
+// Tests share the engine stand-in's one static world: they run one at a time, each from a fresh world
+// and a fresh persistentDataPath.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class World : IDisposable
+{
+	protected readonly string mDataPath = Path.Combine(Path.GetTempPath(), "mq-test-" + Guid.NewGuid().ToString("N"));
+
+	protected World()
+	{
+		Directory.CreateDirectory(mDataPath);
+		Scenes.Start(mDataPath);
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset(null);
+		try { Directory.Delete(mDataPath, true); } catch (IOException) { }
+	}
+}
