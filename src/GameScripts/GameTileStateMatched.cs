@@ -112,7 +112,7 @@ public class GameTileStateMatched : GameTileStateBase
         BoardManager brd = GameControl.Board();
         GameTile gt = GetGameTile();
 
-        Tile.Type specialType = (gt.mMatchAwarded == Game.MatchAward.CrossRainbow) ? Tile.Type.CoilYPlane : Tile.Type.CoilXPlane;
+        Tile.Type specialType = (gt.mMatchAwarded == Game.MatchAward.CrossRainbow) ? Tile.Type.ComboCrossBomb : Tile.Type.ComboLineBomb;
         
         TileSet.ID tileSetIdDetonate;
         MonoSingleton<LevelData>.Instance.GetTileSet().FindTileSetID(specialType, Tile.MatchType.UNCLASSIFIED, out tileSetIdDetonate);
@@ -145,7 +145,7 @@ public class GameTileStateMatched : GameTileStateBase
 
             maskBasicTileIds[index] = true;
 
-            Tile.MotionType motionType = (UnityEngine.Random.Range(0, 100) < 50) ? Tile.MotionType.FallDrop : Tile.MotionType.FallLeft;
+            Tile.MotionType motionType = (UnityEngine.Random.Range(0, 100) < 50) ? Tile.MotionType.Vertical : Tile.MotionType.Horizontal;
             Tile destType = matched.RespawnAsTileID(tileSetIdDetonate);
 
             if (destType != null)

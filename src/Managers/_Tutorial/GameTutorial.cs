@@ -270,7 +270,7 @@ public class TutorialDesc
 	}
 
 	//------------------------------------------------------
-	public TutorialDesc(string name, bool canCancelToolUsage, TutorialStepDesc[] steps)
+	public TutorialDesc(string name, bool canCancelToolUsage, params TutorialStepDesc[] steps)
 	{
 		mTutorialName = name;
 		maSteps = steps;

@@ -106,6 +106,8 @@ public class TutorialPopup : WidgetBase
         }
     }
 
+    public void ShowHighlight(TutorialStepDesc.HighlightTypes highlightType, UnityEngine.Vector3 position) { ShowHighlight(highlightType, position, 0f, UnityEngine.Vector2.one); }
+
     public void ShowHighlight(TutorialStepDesc.HighlightTypes highlightType, UnityEngine.Vector3 position, float rotation, UnityEngine.Vector2 scale)
     {
         this.DimmerEnabled = false;

@@ -133,7 +133,7 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
 			tool = mToolTracker.NextItem();
 		}
 		// Reset all the zone active states
-		for(int i=(int)BoardZone.ZoneID.PrimaryZone; i<(int)BoardZone.ZoneID.MAX; i++)
+		for(int i=(int)BoardZone.ZoneID.PrimaryZone; i<(int)BoardZone.ZoneID.COUNT; i++)
 		{
 			BoardZone zone = GetZone((BoardZone.ZoneID)i);
 			if(zone != null)
@@ -229,7 +229,7 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
 
 	public BoardZone GetZone(BoardZone.ZoneID zoneID)
 	{
-		if((int)zoneID < (int)BoardZone.ZoneID.MAX)
+		if((int)zoneID < (int)BoardZone.ZoneID.COUNT)
 		{
 			return mZones[(int)zoneID];
 		}
@@ -494,7 +494,7 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
     private bool SendToZones(LbEventID eventID, LbEventData data)
     {
 		var bHandled = false;
-		for(int i=(int)BoardZone.ZoneID.PrimaryZone; i<(int)BoardZone.ZoneID.MAX; i++)
+		for(int i=(int)BoardZone.ZoneID.PrimaryZone; i<(int)BoardZone.ZoneID.COUNT; i++)
 		{
 			BoardZone zone = GetZone((BoardZone.ZoneID)i);
 			if(zone != null)
@@ -982,7 +982,7 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
 	
 	protected void DeinitRemoveZonesForLevel()
 	{
-		for(int i=(int)BoardZone.ZoneID.PrimaryZone; i<(int)BoardZone.ZoneID.MAX; i++)
+		for(int i=(int)BoardZone.ZoneID.PrimaryZone; i<(int)BoardZone.ZoneID.COUNT; i++)
 		{
 			if(mZones[i] != null)
 			{
@@ -1040,7 +1040,7 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
     protected BoardZone 						mZoneSelected = null;
     protected BoardZone                         mZoneSelectedPrevious = null;
 	protected Actor.Facing						mPreviousScrollFacing = Actor.Facing.Forward;
-	protected BoardZone[] 						mZones = new BoardZone[(int)BoardZone.ZoneID.MAX];
+	protected BoardZone[] 						mZones = new BoardZone[(int)BoardZone.ZoneID.COUNT];
 	[System.NonSerialized]
 	public Bounds 								mDefaultGridBounds = new Bounds();
 	[System.NonSerialized]

@@ -25,7 +25,7 @@ public class GameControlStatePlaying : GameControlStateBase
 	public override void OnStateUpdate()
 	{
 		BoardManager boardMan = GameControl.Board();
-		ObjectiveManager objMan = GameControl.Objectives();
+		GameObjective objMan = GameControl.Objectives();
 
 		LbEventID statusEventID = LbEventID.NULL;
 		

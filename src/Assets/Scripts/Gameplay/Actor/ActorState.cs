@@ -28,7 +28,7 @@ public class ActorStateMoveToPos : ActorState
         {
             actor.FaceGoalMoveTo();
 
-            if (MonoSingleton<LevelData>.Instance.mPlayMode == LevelData.PlayMode.TurnBased)
+            if (MonoSingleton<LevelData>.Instance.mPlayMode == Game.Flow.TurnBased)
             {
                 mStepsRemaining = actor.mGridCellsPerMove;
             }

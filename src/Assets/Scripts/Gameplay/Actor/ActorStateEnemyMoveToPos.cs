@@ -52,7 +52,7 @@ public class ActorStateEnemyMoveToPos : ActorStateMoveToPos
         if ((mbMoveInProgress == false) ||
             (actor.IsAlignedWithDestinationGridPathNode() == true))
         {
-            if (MonoSingleton<LevelData>.Instance.mPlayMode == LevelData.PlayMode.TurnBased)
+            if (MonoSingleton<LevelData>.Instance.mPlayMode == Game.Flow.TurnBased)
             {
                 QueueInternalEvent(LbEventID.ActorPause);  // this will allow the next enemy to step
             }

@@ -338,7 +338,7 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 	-----------------------------------------------------------------------------------------*/
 	//**********
 	//
-	public ProjectileTile FireProjectile( TileSet.ID ID, Vector3 worldPosStart, Vector3 worldPosEnd, Actor target )
+	public ProjectileTile FireProjectile( TileSet.ID ID, Vector3 worldPosStart, Vector3 worldPosEnd, Actor target = null )
 	{
 		ProjectileTile projectile = this.RetrievePooledProjectile( worldPosStart );
 		if( projectile != null )
@@ -1290,7 +1290,7 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 	}
 	//**********
 	//
-	public int CountGameTiles( Tile.Type type = Tile.Type.INVALID )
+	public int CountGameTiles( Tile.Type type = Tile.Type.UNTYPED )
 	{
 		int count = 0;
 		GameTile tile = null;
@@ -1301,7 +1301,7 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 				GridTile gridTile = this.GetGridTileAtGPos( col, row );
 				if((gridTile != null) && gridTile.IsPlayableGridTile())
 				{
-					if( type == Tile.Type.INVALID )
+					if( type == Tile.Type.UNTYPED )
 					{
 						tile = gridTile.GetOwnedGameTile();
 						if(( tile != null ) && ( tile.isInPlay == true ))
@@ -1351,7 +1351,7 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 	}
 	//**********
 	//
-	public int CountMatchedGameTilesInPlay( Tile.Type type = Tile.Type.INVALID, Tile.MatchType matchtype = Tile.MatchType.UNCLASSIFIED )
+	public int CountMatchedGameTilesInPlay( Tile.Type type = Tile.Type.UNTYPED, Tile.MatchType matchtype = Tile.MatchType.UNCLASSIFIED )
 	{
 		int count = 0;
 
@@ -1365,7 +1365,7 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 					GameTile tile = gridTile.GetMatchableTile() as GameTile;
 					if(( tile != null ) && ( tile.isInPlay == true ) && ( tile.IsMatched() == true ))
 					{
-						if(( type == Tile.Type.INVALID ) || (type == tile.mTileType ))
+						if(( type == Tile.Type.UNTYPED ) || (type == tile.mTileType ))
 						{
 							if(matchtype == Tile.MatchType.UNCLASSIFIED || tile.GetMatchType() == matchtype)
 								++count;
@@ -2700,7 +2700,7 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 	}
 	//**********
 	//
-	public bool RandomizeGameTileAsBarricade( GameTile gameTile, Tile.Type typeMatch = Tile.Type.INVALID )
+	public bool RandomizeGameTileAsBarricade( GameTile gameTile, Tile.Type typeMatch = Tile.Type.UNTYPED )
 	{
 		if( typeMatch == Tile.Type.PropBarrier_1 )
 			return( mTileSet.ChangeTileToType( gameTile, this.mBagBarricadeTileHP1.NextItem(), true ));

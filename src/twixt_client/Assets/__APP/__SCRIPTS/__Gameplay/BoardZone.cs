@@ -782,7 +782,7 @@ public class BoardZone : MonoBehaviour, ILbEventListener
 		if ( LevelData.Instance.UsingGameMechanics(Game.Mechanics.GroundHazards) || LevelData.Instance.UsingGameMechanics(Game.Mechanics.FallingTreasure) )
 		{
 			// Spawn a couple designated friendlies or a drop lava.
-			tileSet.FindTileSetID( LevelData.Instance.UsingGameMechanics(Game.Mechanics.GroundHazards) ? Tile.Type.DropEnemyFriendly : Tile.Type.DropLootFriendly, Tile.MatchType.UNCLASSIFIED, out dropTileSetID );
+			tileSet.FindTileSetID( LevelData.Instance.UsingGameMechanics(Game.Mechanics.GroundHazards) ? Tile.Type.DropDefense : Tile.Type.DropTreasure, Tile.MatchType.UNCLASSIFIED, out dropTileSetID );
 
 			if ( spawnNodeCount == 0 )
 			{

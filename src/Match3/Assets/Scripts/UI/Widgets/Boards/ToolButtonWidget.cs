@@ -89,7 +89,7 @@ public class ToolButtonWidget : WidgetBase
             collder.enabled = value;
 
             if ((_linkedTool != null)
-                && (_linkedTool.mActivateType == HeroAbility.ActivationType.Automatic))
+                && (_linkedTool.mActivateType == HeroAbility.ActivationType.ChargeUp))
             {
                 if (value)
                 {
@@ -233,7 +233,7 @@ public class ToolButtonWidget : WidgetBase
                 new TweenParms().Prop("fillAmount", currentProgressBarAmount));
         }
 
-        if (_linkedTool.mActivateType == HeroAbility.ActivationType.Automatic
+        if (_linkedTool.mActivateType == HeroAbility.ActivationType.ChargeUp
              && MonoSingleton<UIController>.Instance.IsButtonGroupEnabled("Button_HUD"))
         {
             if (currentProgressBarAmount >= 1.0f)
@@ -250,7 +250,7 @@ public class ToolButtonWidget : WidgetBase
         }
 
         //Play the particle system if the tool is automatic and ready
-        if (_linkedTool.mActivateType == HeroAbility.ActivationType.Automatic
+        if (_linkedTool.mActivateType == HeroAbility.ActivationType.ChargeUp
             && ButtonEnabled && (!_toolChargedParticleSystem.isPlaying))
         {
             _toolChargedParticleSystem.Play();

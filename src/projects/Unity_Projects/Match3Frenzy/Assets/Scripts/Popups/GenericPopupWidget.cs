@@ -48,7 +48,7 @@ public class GenericPopupWidget : ModalPopupBase, IBackButtonResponder
 
     public void OpenPopup(string title, string body, 
         bool hasConfirm, System.Action confirmCallback, 
-        bool hasCancel, System.Action cancelCallback)
+        bool hasCancel = false, System.Action cancelCallback = null)
     {
         _titleLabel.text = title;
         _bodyLabel.text = body;

@@ -1,0 +1,7 @@
+//---------------------------------------------------------------------------
+// A screen or popup that reacts to the device's back button.
+//---------------------------------------------------------------------------
+public interface IBackButtonResponder
+{
+	void BackButtonPressed();
+}
