@@ -1,28 +1,60 @@
 // The host's input lines: each one feeds the engine stand-in and runs frames, as a player's hand would.
 using System;
+using System.Linq;
 using System.Text;
+using LansaLix.Audio;
 using UnityEngine;
 
 public static class Commands
 {
+	// Frames run after a click or a key: long enough for a screen's fade and transition to finish.
+	const int SettleFrames = 30;
+
 	/// <summary>Runs one input line; returns what it prints (besides the game's own log).</summary>
 	public static string Run(string line)
 	{
 		string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-		var sb = new StringBuilder();
 		switch (w[0])
 		{
 			case "frames":
 				EngineLoop.Frames(w.Length > 1 ? int.Parse(w[1]) : 1);
-				break;
+				return "";
 			case "key":
 				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1]));
-				EngineLoop.Frames(2);
-				break;
+				EngineLoop.Frames(SettleFrames);
+				return "";
+			case "click":
+				GameObject target = Clickable().LastOrDefault(go => go.name == w[1]);
+				if (target == null) return "nothing to click named " + w[1] + "\n";
+				UICamera.Notify(target, "OnClick", null);
+				EngineLoop.Frames(SettleFrames);
+				return "";
+			case "show":
+				return Show();
 			default:
-				sb.AppendLine("unknown command: " + w[0]);
-				break;
+				return "unknown command: " + w[0] + "\n";
 		}
+	}
+
+	/// <summary>What can be clicked: active objects that take NGUI's click message.</summary>
+	public static GameObject[] Clickable()
+	{
+		return EngineLoop.SceneObjects.Where(go => go.activeInHierarchy &&
+			(go.GetComponent<UIEventListener>() != null || go.GetComponent<UIToggle>() != null)).ToArray();
+	}
+
+	/// <summary>The open screen, the music, the visible labels and the buttons that can be clicked.</summary>
+	public static string Show()
+	{
+		var sb = new StringBuilder();
+		UIController ui = MonoSingleton<UIController>.Instance;
+		sb.AppendLine("screen: " + (ui != null && ui.CurrentScreen != null ? ui.CurrentScreen.GetType().Name : "none"));
+		AudioSource music = MonoSingleton<AudioMusicComponent>.Instance != null
+			? MonoSingleton<AudioMusicComponent>.Instance.GetComponentsInChildren<AudioSource>().FirstOrDefault(s => s.isPlaying) : null;
+		sb.AppendLine("music: " + (music != null ? music.clip.name : "none"));
+		foreach (UILabel label in EngineLoop.SceneObjects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<UILabel>()))
+			if (label.text.Length > 0) sb.AppendLine("  " + label.name + ": " + label.text.Replace("\n", " "));
+		sb.AppendLine("buttons: " + string.Join(" ", Clickable().Select(go => go.name).Distinct()));
 		return sb.ToString();
 	}
 }
