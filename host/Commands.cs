@@ -51,7 +51,7 @@ public static class Commands
 		sb.AppendLine("screen: " + (ui != null && ui.CurrentScreen != null ? ui.CurrentScreen.GetType().Name : "none"));
 		AudioSource music = MonoSingleton<AudioMusicComponent>.Instance != null
 			? MonoSingleton<AudioMusicComponent>.Instance.GetComponentsInChildren<AudioSource>().FirstOrDefault(s => s.isPlaying) : null;
-		sb.AppendLine("music: " + (music != null ? music.clip.name : "none"));
+		sb.AppendLine("music: " + (music == null ? "none" : music.clip.name + (music.volume > 0f ? "" : " (muted)")));
 		foreach (UILabel label in EngineLoop.SceneObjects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<UILabel>()))
 			if (label.text.Length > 0) sb.AppendLine("  " + label.name + ": " + label.text.Replace("\n", " "));
 		sb.AppendLine("buttons: " + string.Join(" ", Clickable().Select(go => go.name).Distinct()));

@@ -17,6 +17,12 @@ public abstract class World : IDisposable
 		Scenes.Start(mDataPath);
 	}
 
+	/// <summary>The program started again on the same player data.</summary>
+	protected void Restart() { Scenes.Start(mDataPath); }
+
+	/// <summary>Host input lines, as a player would type them.</summary>
+	protected static void Run(params string[] lines) { foreach (string line in lines) Commands.Run(line); }
+
 	public void Dispose()
 	{
 		EngineLoop.Reset(null);

@@ -167,13 +167,13 @@ namespace LansaLix.FileSystem
                     throw new DirectoryNotFoundException(localFilePath);
                 }
 
-                using (FileStream fileStream = new FileStream(localFilePath, FileMode.Create, FileAccess.Write))
+                FileStream fileStream = new FileStream(localFilePath, FileMode.Create, FileAccess.Write);
                 {
                     fileStream.BeginWrite(data, 0, data.Length, cbresult =>
                     {
                         try
                         {
-                            fileStream.EndWrite(cbresult);
+                            using (fileStream) fileStream.EndWrite(cbresult);
                             if (DebugFileIODelay > Mathf.Epsilon)
                             {
                                 System.Threading.Thread.Sleep((int)(DebugFileIODelay * 1000));

@@ -1,0 +1,64 @@
+// The front end through the host: boot to the title, Play, the options and the back button.
+using LansaLix.Audio;
+using LansaLix.FileSystem;
+using UnityEngine;
+using Xunit;
+
+public class FrontEndTests : World
+{
+	static PlayerData Player { get { return AppConfig.Instance.DataManager.LocalPlayerData; } }
+	static ScreenBase Screen { get { return UIController.Instance.CurrentScreen; } }
+	static bool MenuMusicPlaying
+	{
+		get
+		{
+			foreach (AudioSource source in AudioMusicComponent.Instance.GetComponentsInChildren<AudioSource>())
+				if (source.clip.name == "MatchQuestMenu" && source.isPlaying && source.volume > 0f) return true;
+			return false;
+		}
+	}
+
+	[Fact]
+	public void BootReachesTheTitleScreenWithTheMenuMusic()
+	{
+		Run("frames 60");
+
+		Assert.True(AppConfig.Instance.DataManager.Initialized);
+		Assert.Equal("GameControlStateFrontEnd", GameControl.Instance.CurrentStateName());
+		Assert.IsType<TitleScreen>(Screen);
+		Assert.True(MenuMusicPlaying);
+	}
+
+	[Fact]
+	public void FirstPlayPicksAnAvatarAndSavesIt()
+	{
+		Run("frames 60", "click Button_Play");
+		Assert.IsType<ChooseAvatarScreen>(Screen);
+
+		Run("click Button_Male");
+		Restart();
+		Run("frames 60");
+		Assert.Equal(PlayerData.AvatarType.Male, Player.Avatar);
+	}
+
+	[Fact]
+	public void MutedMusicAndDisabledNotificationsHoldOnTheNextRun()
+	{
+		Run("frames 60", "click Button_Options", "click Button_MuteMusic", "click Button_Options", "click Button_Info",
+			"click Checkbox_Notifications", "click Button_Cancel");
+		Assert.IsType<TitleScreen>(Screen);
+
+		Restart();
+		Run("frames 60");
+		Assert.True(Player.MuteMusic);
+		Assert.True(Player.DisableNotifications);
+		Assert.False(MenuMusicPlaying);
+	}
+
+	[Fact]
+	public void EscapeOnTheTitleQuits()
+	{
+		Run("frames 60", "key Escape");
+		Assert.True(EngineLoop.QuitRequested);
+	}
+}
