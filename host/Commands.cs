@@ -24,7 +24,9 @@ public static class Commands
 				EngineLoop.Frames(SettleFrames);
 				return "";
 			case "click":
-				GameObject target = Clickable().LastOrDefault(go => go.name == w[1]);
+				// "click NAME" takes the front-most (last made); "click NAME N" the Nth of that name in the scene
+				GameObject[] named = Clickable().Where(go => Name(go) == w[1]).ToArray();
+				GameObject target = w.Length > 2 ? named.ElementAtOrDefault(int.Parse(w[2]) - 1) : named.LastOrDefault();
 				if (target == null) return "nothing to click named " + w[1] + "\n";
 				UICamera.Notify(target, "OnClick", null);
 				EngineLoop.Frames(SettleFrames);
@@ -43,6 +45,8 @@ public static class Commands
 			(go.GetComponent<UIEventListener>() != null || go.GetComponent<UIToggle>() != null)).ToArray();
 	}
 
+	static string Name(GameObject go) { return go.name.Replace("(Clone)", ""); }
+
 	/// <summary>The open screen, the music, the visible labels and the buttons that can be clicked.</summary>
 	public static string Show()
 	{
@@ -53,8 +57,10 @@ public static class Commands
 			? MonoSingleton<AudioMusicComponent>.Instance.GetComponentsInChildren<AudioSource>().FirstOrDefault(s => s.isPlaying) : null;
 		sb.AppendLine("music: " + (music == null ? "none" : music.clip.name + (music.volume > 0f ? "" : " (muted)")));
 		foreach (UILabel label in EngineLoop.SceneObjects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<UILabel>()))
-			if (label.text.Length > 0) sb.AppendLine("  " + label.name + ": " + label.text.Replace("\n", " "));
-		sb.AppendLine("buttons: " + string.Join(" ", Clickable().Select(go => go.name).Distinct()));
+			if (label.text.Length > 0) sb.AppendLine("  " + Name(label.gameObject) + ": " + label.text.Replace("\n", " "));
+		foreach (UISprite star in EngineLoop.SceneObjects.Where(go => go.activeInHierarchy && go.name.StartsWith("Star")).SelectMany(go => go.GetComponents<UISprite>()))
+			if (!string.IsNullOrEmpty(star.spriteName)) sb.AppendLine("  " + Name(star.transform.parent.parent.gameObject) + "/" + star.name + ": " + star.spriteName);
+		sb.AppendLine("buttons: " + string.Join(" ", Clickable().GroupBy(Name).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key)));
 		return sb.ToString();
 	}
 }
