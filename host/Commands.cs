@@ -31,11 +31,39 @@ public static class Commands
 				UICamera.Notify(target, "OnClick", null);
 				EngineLoop.Frames(SettleFrames);
 				return "";
+			case "tap":
+				Press(LevelScene.CellScreenPos(int.Parse(w[1]), int.Parse(w[2])));
+				Release(LevelScene.CellScreenPos(int.Parse(w[1]), int.Parse(w[2])));
+				return "";
+			case "drag":
+				Vector3 from = LevelScene.CellScreenPos(int.Parse(w[1]), int.Parse(w[2]));
+				Vector3 to = LevelScene.CellScreenPos(int.Parse(w[3]), int.Parse(w[4]));
+				Press(from);
+				for (int step = 1; step <= 5; step++)
+				{
+					Input.SetMouse(Vector3.Lerp(from, to, step / 5f), true);
+					EngineLoop.Frame();
+				}
+				Release(to);
+				return "";
 			case "show":
 				return Show();
 			default:
 				return "unknown command: " + w[0] + "\n";
 		}
+	}
+
+	// A finger on a board cell: pressed for a couple of frames, then lifted and the board left to settle.
+	static void Press(Vector3 screenPos)
+	{
+		Input.SetMouse(screenPos, true);
+		EngineLoop.Frames(2);
+	}
+
+	static void Release(Vector3 screenPos)
+	{
+		Input.SetMouse(screenPos, false);
+		EngineLoop.Frames(SettleFrames);
 	}
 
 	/// <summary>What can be clicked: active objects that take NGUI's click message.</summary>
@@ -60,6 +88,7 @@ public static class Commands
 			if (label.text.Length > 0) sb.AppendLine("  " + Name(label.gameObject) + ": " + label.text.Replace("\n", " "));
 		foreach (UISprite star in EngineLoop.SceneObjects.Where(go => go.activeInHierarchy && go.name.StartsWith("Star")).SelectMany(go => go.GetComponents<UISprite>()))
 			if (!string.IsNullOrEmpty(star.spriteName)) sb.AppendLine("  " + Name(star.transform.parent.parent.gameObject) + "/" + star.name + ": " + star.spriteName);
+		if (Application.loadedLevelName == "Chapter_01") sb.Append(LevelScene.ShowBoard());
 		sb.AppendLine("buttons: " + string.Join(" ", Clickable().GroupBy(Name).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key)));
 		return sb.ToString();
 	}
