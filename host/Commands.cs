@@ -7,8 +7,10 @@ using UnityEngine;
 
 public static class Commands
 {
-	// Frames run after a click or a key: long enough for a screen's fade and transition to finish.
+	// Frames run after a click or a key: long enough for a screen's fade and transition to finish;
+	// after a finger leaves the board: long enough for a cascade to settle.
 	const int SettleFrames = 30;
+	const int BoardSettleFrames = 60;
 
 	/// <summary>Runs one input line; returns what it prints (besides the game's own log).</summary>
 	public static string Run(string line)
@@ -63,7 +65,7 @@ public static class Commands
 	static void Release(Vector3 screenPos)
 	{
 		Input.SetMouse(screenPos, false);
-		EngineLoop.Frames(SettleFrames);
+		EngineLoop.Frames(BoardSettleFrames);
 	}
 
 	/// <summary>What can be clicked: active objects that take NGUI's click message.</summary>

@@ -115,7 +115,8 @@ public class GameTile : Tile
 			return;
 		}
 
-		Vector3 delta = mParentGridTile.mXform.position - mXform.position;
+		// a swapped tile is measured against the cell it is swapped into (its move goal)
+		Vector3 delta = (isSwapped ? mWorldPosGoal : mParentGridTile.mXform.position) - mXform.position;
 		float dist = new Vector2(delta.x, delta.y).magnitude;
 		mIsAlignedWithParent = (dist <= mcMinDeltaPos);
 		mIsNearParent = (dist <= Mathf.Max(mAlignDistScreenRel, mcMinDeltaPos));

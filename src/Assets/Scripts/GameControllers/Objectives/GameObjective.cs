@@ -982,6 +982,11 @@ public class GameObjective : MonoBehaviour, ILbEventListener
             return false;
         }
 
+        if (MonoSingleton<LevelData>.Instance.IsGameGoalTypeNone() && GameControl.Score().CurrentScore() < MonoSingleton<LevelData>.Instance.mGoalMinScore)
+        {
+            return false;
+        }
+
         if (mbNotifiedPrimaryGoalsCompleted == false)
         {
             mbNotifiedPrimaryGoalsCompleted = true;

@@ -177,7 +177,8 @@ public class LbStateMachine : MonoBehaviour
 				HandleEvent(item.mEvent, item.mData);
 		}
 
-		if (mCurrentState != null)
+		// a transition above can despawn the owner (a pooled tile): its new state waits until it is active again
+		if (mCurrentState != null && gameObject.activeInHierarchy)
 			mCurrentState.OnStateUpdate();
 	}
 
