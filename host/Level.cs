@@ -342,13 +342,7 @@ public static class LevelScene
 	/// <summary>A state machine prefab: the initial state and (from, event, to) triples; "" is any state.</summary>
 	public static GameObject Machine(string name, string initial, params object[] transitions)
 	{
-		return EngineLoop.MakePrefab(name, go =>
-		{
-			LbStateMachine machine = go.AddComponent<LbStateMachine>();
-			machine.mInitialState = initial;
-			for (int i = 0; i < transitions.Length; i += 3)
-				machine.mTransitions.Add(new LbStateMachine.Transition((string)transitions[i], (LbEventID)transitions[i + 1], (string)transitions[i + 2]));
-		});
+		return EngineLoop.MakePrefab(name, go => Scenes.StateTable(go.AddComponent<LbStateMachine>(), initial, transitions));
 	}
 
 	// ------------------------------------------------------------------ the host's view of the board
