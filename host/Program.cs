@@ -18,7 +18,8 @@ public static class Program
 			line = line.Trim();
 			if (line.Length == 0 || line.StartsWith("#")) continue;
 			Console.WriteLine("> " + line);
-			Console.Write(Commands.Run(line));
+			try { Console.Write(Commands.Run(line)); }
+			catch (Exception e) { Console.WriteLine("cannot " + line + ": " + e.Message); }
 		}
 		return 0;
 	}

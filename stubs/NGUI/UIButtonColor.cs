@@ -16,4 +16,7 @@ public class UIButtonColor : UIWidgetContainer
 			if (w != null) w.color = value;
 		}
 	}
+
+	// Sets the widget back to the button's default colour (the game sends it again to refresh a button).
+	void Start() { defaultColor = mDefaultColor; }
 }
