@@ -56,9 +56,20 @@ public class FrontEndTests : World
 	}
 
 	[Fact]
-	public void EscapeOnTheTitleQuits()
+	public void LaterRunsGoToTheMapAndBackGoesToTheTitleThenQuits()
 	{
-		Run("frames 60", "key Escape");
+		Run("frames 60");
+		Player.Avatar = PlayerData.AvatarType.Female;
+		AppConfig.Instance.DataManager.SaveLocalPlayer(true);
+		System.Threading.SpinWait.SpinUntil(() => System.IO.File.ReadAllText(mDataPath + "/LocalPlayer.json").Contains("Female"), 2000);
+		Restart();
+
+		Run("frames 60", "click Button_Play");
+		Assert.IsType<MapScreen>(Screen);
+		Run("key Escape");
+		Assert.IsType<TitleScreen>(Screen);
+		Assert.False(EngineLoop.QuitRequested);
+		Run("key Escape");
 		Assert.True(EngineLoop.QuitRequested);
 	}
 }
