@@ -50,6 +50,20 @@ public static class Commands
 				return "";
 			case "show":
 				return Show();
+			case "friend":
+				// "friend ID NAME SCORE...": a friend on the sign-in service who plays, her level scores on the Parse server
+				Facebook.Unity.FB.LocalStore.Friends.Add(new Facebook.Unity.LocalGraph.Friend { Id = w[1], FirstName = w[2], LastName = "", Installed = true });
+				var user = new Parse.ParseUser();
+				user["FacebookId"] = w[1];
+				user["LevelScores"] = w.Skip(3).Select(int.Parse).ToList();
+				user["HighestLevelCompletedIndex"] = w.Length - 3;
+				user.SaveAsync();
+				return "";
+			case "request":
+				// "request FROMID TYPE [N]": a request a friend sends the player (GiveExtraLife, GiveGateTicket N, AskForExtraLife...)
+				Facebook.Unity.FB.LocalStore.Requests.Add(new Facebook.Unity.LocalGraph.Request { FromId = w[1],
+					Data = "{\"Type\":\"" + w[2] + "\",\"DataInt\":" + (w.Length > 3 ? w[3] : "0") + "}" });
+				return "";
 			default:
 				return "unknown command: " + w[0] + "\n";
 		}

@@ -83,7 +83,8 @@ namespace Facebook.Unity
 
 		internal Result Send(string message, IEnumerable<string> to, string data, string title)
 		{
-			List<string> recipients = to == null ? new List<string>() : to.Distinct().ToList();
+			// with no recipients the service's friend selector opens: the stand-in's player picks every friend
+			List<string> recipients = to == null ? Friends.Select(f => f.Id).ToList() : to.Distinct().ToList();
 			if (recipients.Count == 0) return new Result { Cancelled = true, RawResult = "{\"cancelled\":true}" };
 			string requestId = NewId();
 			foreach (string recipient in recipients)
