@@ -2,8 +2,6 @@
 // machine's table), the level scene "Chapter_01", and the board as the host shows it and taps it.
 // GameControl, its BoardManager, LevelData, LbEventSys and LbInput live in the FrontEnd scene under the
 // persistent AppConfig object (host/Scenes.cs): they survive the load of "Chapter_01". Placeholder art names only.
-// The FrontEnd also needs: UIController's _boardPanelPrefab = BoardPanelPrefab(); GameTutorial on a child of
-// GameControl with its own LbStateMachine (initial "TutStateInactive"): it takes the machine on its own object.
 using System;
 using System.Text;
 using PathologicalGames;
@@ -15,11 +13,12 @@ public static class LevelScene
 	static readonly string[] msBasic = { "tile_red", "tile_blue", "tile_green", "tile_yellow", "tile_purple" };
 	const string mcBasicChars = "RBGYP";
 
-	/// <summary>The level scene: the pools its actors and effects are spawned into.</summary>
+	/// <summary>The level scene: the pools its actors and effects are spawned into, and its backdrop.</summary>
 	public static void Build()
 	{
 		foreach (string pool in new[] { "Actors", "ActorVFXPool", "TileVFXPool" })
 			new GameObject(pool).AddComponent<SpawnPool>().poolName = pool;
+		Scenes.Set(new GameObject("BackgroundLoader").AddComponent<BackgroundLoader>(), "_backgroundPrefab", EngineLoop.MakePrefab("Background_Dungeon"));
 	}
 
 	/// <summary>What the inspector holds for the board: tuning, prefabs, sets and the machines' tables.</summary>
