@@ -50,6 +50,11 @@ public static class Commands
 				return "";
 			case "show":
 				return Show();
+			case "level":
+				// "level N": loads level N as the level info popup's Play asks for it (from the title or the map)
+				LbEventSys.Instance.Broadcast(LbEventID.LoadLevel, new LbEventData { miParam0 = int.Parse(w[1]) });
+				EngineLoop.Frames(200);
+				return "";
 			case "friend":
 				// "friend ID NAME SCORE...": a friend on the sign-in service who plays, her level scores on the Parse server
 				Facebook.Unity.FB.LocalStore.Friends.Add(new Facebook.Unity.LocalGraph.Friend { Id = w[1], FirstName = w[2], LastName = "", Installed = true });

@@ -29,7 +29,7 @@ public static class LevelScene
 		zones.zonePrefabDefault = zone;
 		zones.zonePrefabDropDefense = zones.zonePrefabDropHazards = zones.zonePrefabDropTreasure = zones.zonePrefabProjectiles = zone;
 
-		board.BoardScrollSpeed = 50f;
+		board.BoardScrollSpeed = 0.25f;	// the board panel's scroll eases over this many seconds (LbInterp's spring)
 		board.TileMatchHintTimeInitial = 5f;
 		board.TileMatchHintTimeBetween = 3f;
 		board.TileAccelFall = 12f;
@@ -228,6 +228,7 @@ public static class LevelScene
 			"ActorStateHeroIdle", LbEventID.Attack, "ActorStateHeroAttack",
 			"ActorStateHeroAttack", LbEventID.Exit, "ActorStateHeroIdle",
 			"ActorStateHeroIdle", LbEventID.MoveToPos, "ActorStateHeroRunToPos",
+			"ActorStateHeroIdle", LbEventID.RunToPos, "ActorStateHeroRunToPos",
 			"ActorStateHeroRunToPos", LbEventID.ActorArrived, "ActorStateHeroIdle",
 			"ActorStateHitReact", LbEventID.Exit, "ActorStateHeroIdle",
 			"", LbEventID.ActorDamaged, "ActorStateHitReact",

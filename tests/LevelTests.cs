@@ -354,7 +354,7 @@ public class LevelTests : World
 	static GameTile Tile(int col, int row) { return Board.GetGridTileAtGPos(col, row).GetOwnedGameTile(); }
 
 	// The board's colours by match type ('A' for Matches_A...), '*' for a combo tile, '.' for a cell without a playable tile.
-	static char[,] Colors()
+	internal static char[,] Colors()
 	{
 		var g = new char[Level.Columns(), Level.Rows()];
 		for (int c = 0; c < Level.Columns(); c++)
@@ -379,7 +379,7 @@ public class LevelTests : World
 	}
 
 	// Every swap of two neighbouring tiles that makes a run of three (or moves a combo tile), bottom rows first.
-	static List<int[]> MatchingSwaps(char[,] g) { return Swaps(g, true); }
+	internal static List<int[]> MatchingSwaps(char[,] g) { return Swaps(g, true); }
 	static int[] NonMatchingSwap(char[,] g) { return Swaps(g, false)[0]; }
 
 	static List<int[]> Swaps(char[,] g, bool matching)

@@ -140,6 +140,7 @@ public class GameTile : Tile
 	}
 	#endregion
 	#region Recognized Tile Behaviors
+	public override Tile GetLinkedMatchableTile()			{ return mParentGridTile != null ? mParentGridTile.GetLinkedMatchableTile() : null; }
 	public override bool IsDraggable()						{ return isInPlay && !IsChained(); }
 	public override bool CanFall()							{ return IsDraggable(); }
 	public override bool IsDestructible()					{ return isInPlay; }

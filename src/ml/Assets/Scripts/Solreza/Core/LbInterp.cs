@@ -71,6 +71,8 @@ public class LbInterp
 		switch (mType)
 		{
 			case eType.kITLinear:
+				if (mRate <= 0.0f)
+					return false;	// no rate (a projectile's unset acceleration): at the goal at once
 				float step = mRate * deltaTime;
 				if (distance - step <= mSnap)
 					return false;
