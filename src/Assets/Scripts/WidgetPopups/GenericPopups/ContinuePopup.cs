@@ -89,7 +89,7 @@ public class ContinuePopup : ModalPopupBase, IBackButtonResponder
 		_continueButton.gameObject.SetActive(hasPlayOnOption);
 		if (hasPlayOnOption)
 		{
-			_continueCostLabel.text = MonoSingleton<AppConfig>.Instance.DataManager.CurrencyData.ContinuePrice.ToString();
+			_continueCostLabel.text = (showGoals ? MonoSingleton<AppConfig>.Instance.DataManager.CurrencyData.ContinuePrice : MonoSingleton<AppConfig>.Instance.DataManager.CurrencyData.MonsterBGonePrice).ToString();
 		}
 		_movesGroupGameObject.SetActive(showGoals);
 		_monsterBeGoneGroupGameObject.SetActive(!showGoals);
@@ -103,7 +103,7 @@ public class ContinuePopup : ModalPopupBase, IBackButtonResponder
 	private void NguiOnContinueAttempt(GameObject go)
 	{
 		bool lossConditionOutOfMoves = GameControl.Objectives().lossConditionOutOfMoves;
-		int num = (!lossConditionOutOfMoves) ? MonoSingleton<AppConfig>.Instance.DataManager.CurrencyData.MonsterBGonePrice : MonoSingleton<AppConfig>.Instance.DataManager.CurrencyData.ContinuePrice;
+		int num = GameControl.Objectives().lossConditionHeroRetreated ? MonoSingleton<AppConfig>.Instance.DataManager.CurrencyData.MonsterBGonePrice : MonoSingleton<AppConfig>.Instance.DataManager.CurrencyData.ContinuePrice;
 		if (MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.Currency >= num)
 		{
 			MonoSingleton<AppConfig>.Instance.AudioSystem.Play("Purchase");
