@@ -21,6 +21,14 @@ public static class Commands
 			case "frames":
 				EngineLoop.Frames(w.Length > 1 ? int.Parse(w[1]) : 1);
 				return "";
+			case "wait":
+				// "wait S": S seconds of frames at the player's pace, for what the game times by the wall clock (a reshuffle)
+				for (int i = 0; i < float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) * 30; i++)
+				{
+					EngineLoop.Frame();
+					System.Threading.Thread.Sleep(33);
+				}
+				return "";
 			case "key":
 				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1]));
 				EngineLoop.Frames(SettleFrames);
