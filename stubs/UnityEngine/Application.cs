@@ -16,8 +16,6 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static string version { get { return "1.0"; } }
-		public static int targetFrameRate { get; set; }
-		public static bool runInBackground { get; set; }
 
 		/// <summary>The src/ folder of the checkout: the game's assets live there.</summary>
 		public static string dataPath
@@ -27,7 +25,6 @@ namespace UnityEngine
 		}
 		public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
 		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "MatchQuest");
-		public static string temporaryCachePath { get { return persistentDataPath; } }
 
 		static string FindSrc()
 		{

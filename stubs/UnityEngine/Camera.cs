@@ -8,9 +8,7 @@ namespace UnityEngine
 		public bool orthographic = true;
 		public float orthographicSize = 1f;
 		public float nearClipPlane = -10f;
-		public float farClipPlane = 10f;
 		public float depth;
-		public int cullingMask = -1;
 
 		public static Camera main
 		{
@@ -34,8 +32,6 @@ namespace UnityEngine
 		}
 
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 
 		public Vector3 WorldToViewportPoint(Vector3 p)
 		{
@@ -50,27 +46,17 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 p) { Vector3 v = WorldToViewportPoint(p); return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
 		public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
 		public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
 		public Ray ScreenPointToRay(Vector3 s)
 		{
 			s.z = nearClipPlane;
 			return new Ray(ScreenToWorldPoint(s), transform.forward);
 		}
-		public Ray ViewportPointToRay(Vector3 v) { return ScreenPointToRay(ViewportToScreenPoint(v)); }
 	}
 
 	public static class Screen
 	{
 		public static int width = 640;
 		public static int height = 960;
-		public static float dpi = 160f;
 		public static int sleepTimeout;
-		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
-	}
-
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static GameObject[] SceneObjects { get { return sObjects.ToArray(); } }
 
 		public static void RegisterScene(string name, Action build) { sScenes[name] = build; }
-		public static void RegisterPrefab(string path, GameObject prefab) { Assets[path] = prefab; }
 
 		/// <summary>Makes a GameObject tree that is an asset (a prefab): it gets no messages until it is instantiated.</summary>
 		public static GameObject MakePrefab(string name, Action<GameObject> fill = null)

@@ -34,7 +34,6 @@ namespace UnityEngine
 		{
 			get { return !mIsAsset && !mDestroyed && mActiveSelf && (mTransform.parent == null || mTransform.parent.gameObject.activeInHierarchy); }
 		}
-		public bool isStatic { get; set; }
 		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
@@ -135,10 +134,6 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour>()) Invoke(mb, methodName, value);
 		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = mTransform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
 
 		internal static bool Invoke(object target, string methodName, object value)
 		{
@@ -178,12 +173,6 @@ namespace UnityEngine
 				else if (go.name == name) return go;
 			}
 			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
 		}
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{

@@ -4,15 +4,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-	public struct Touch
-	{
-		public int fingerId;
-		public Vector2 position;
-		public Vector2 deltaPosition;
-		public TouchPhase phase;
-	}
 
 	public static class Input
 	{
@@ -20,9 +11,6 @@ namespace UnityEngine
 		static bool sNextButton, sButton, sButtonDown, sButtonUp;
 		static readonly HashSet<KeyCode> sNextKeys = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> sKeysDown = new HashSet<KeyCode>();
-
-		public static bool multiTouchEnabled { get; set; }
-		public static bool simulateMouseWithTouches { get; set; }
 
 		/// <summary>Host feed: where the mouse is and whether its left button is held, from the next frame on.</summary>
 		public static void SetMouse(Vector3 position, bool buttonHeld) { sNextMouse = position; sNextButton = buttonHeld; }
@@ -52,11 +40,5 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return button == 0 && sButtonDown; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && sButtonUp; }
 		public static bool GetKeyDown(KeyCode key) { return sKeysDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return sKeysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool anyKeyDown { get { return sKeysDown.Count > 0 || sButtonDown; } }
-		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static Touch GetTouch(int index) { throw new System.ArgumentOutOfRangeException("index"); }
 	}
 }

@@ -20,14 +20,12 @@ namespace UnityEngine
 	{
 		internal readonly Stack<IEnumerator> mStack = new Stack<IEnumerator>();
 		internal readonly MonoBehaviour mOwner;
-		internal readonly IEnumerator mRoutine;
-		internal string mMethodName;
 		internal bool mDone;
 		internal object mWait;        // what the top of the stack yielded last
 		internal float mResumeTime;
 		internal int mStepFrame;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { mOwner = owner; mRoutine = routine; mStack.Push(routine); }
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { mOwner = owner; mStack.Push(routine); }
 
 		// Runs until the next yield that has to wait. Returns when waiting or done.
 		internal void Step()
@@ -66,8 +64,6 @@ namespace UnityEngine
 		internal bool mAwoken, mStarted, mLive;
 		internal readonly List<Coroutine> mCoroutines = new List<Coroutine>();
 
-		public bool useGUILayout { get; set; }
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) return null;
@@ -83,53 +79,8 @@ namespace UnityEngine
 			c.Step();
 			return c;
 		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = FindMethod(methodName);
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-			Coroutine c = StartCoroutine(routine);
-			if (c != null) c.mMethodName = methodName;
-			return c;
-		}
-
-		public void StopCoroutine(Coroutine routine) { if (routine != null) Stop(routine); }
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in mCoroutines.ToArray()) if (c.mRoutine == routine) Stop(c); }
-		public void StopCoroutine(string methodName) { foreach (Coroutine c in mCoroutines.ToArray()) if (c.mMethodName == methodName) Stop(c); }
 		public void StopAllCoroutines() { foreach (Coroutine c in mCoroutines.ToArray()) Stop(c); }
 		void Stop(Coroutine c) { c.mDone = true; c.mStack.Clear(); mCoroutines.Remove(c); }
-
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Coroutine c = StartCoroutine(InvokeLater(methodName, time, repeatRate));
-			if (c != null) c.mMethodName = "Invoke:" + methodName;
-		}
-		IEnumerator InvokeLater(string methodName, float time, float repeatRate)
-		{
-			yield return new WaitForSeconds(time);
-			do
-			{
-				GameObject.Invoke(this, methodName, null);
-				if (repeatRate >= 0f) yield return new WaitForSeconds(repeatRate);
-			} while (repeatRate >= 0f);
-		}
-		public void CancelInvoke() { foreach (Coroutine c in mCoroutines.ToArray()) if (c.mMethodName != null && c.mMethodName.StartsWith("Invoke:")) Stop(c); }
-		public void CancelInvoke(string methodName) { StopCoroutine("Invoke:" + methodName); }
-		public bool IsInvoking(string methodName) { return mCoroutines.Exists(c => c.mMethodName == "Invoke:" + methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
-
-		internal MethodInfo FindMethod(string methodName)
-		{
-			for (Type t = GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-			{
-				MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (m != null) return m;
-			}
-			return null;
-		}
 
 		// Called by the frame loop: the Unity messages, found by name on the script's class.
 		internal void Message(string methodName)

@@ -17,7 +17,6 @@ namespace UnityEngine
 		internal bool mDontDestroy;
 
 		public virtual string name { get { return mName; } set { mName = value; } }
-		public int GetInstanceID() { return mId; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && mDestroyed); }
 		public override int GetHashCode() { return mId; }
@@ -52,12 +51,6 @@ namespace UnityEngine
 			if (go != null) go.transform.root.gameObject.mDontDestroy = true;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object FindObjectOfType(Type type)
-		{
-			foreach (Object o in FindObjectsOfType(type)) return o;
-			return null;
-		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
 		public static Object[] FindObjectsOfType(Type type)
 		{

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public Material(Material source) { renderQueue = source.renderQueue; foreach (var p in source.mColors) mColors[p.Key] = p.Value; }
 		public void SetColor(string property, Color value) { mColors[property] = value; }
 		public Color GetColor(string property) { Color c; return mColors.TryGetValue(property, out c) ? c : Color.white; }
-		public bool HasProperty(string property) { return mColors.ContainsKey(property); }
 	}
 
 	public class Renderer : Component
@@ -20,7 +19,6 @@ namespace UnityEngine
 		Material mMaterial;
 		public bool enabled = true;
 		public Material sharedMaterial;
-		public int sortingOrder;
 		public Bounds localBounds = new Bounds(Vector3.zero, Vector3.one);
 
 		/// <summary>Like Unity, the first read of material makes this renderer its own copy of the shared one.</summary>
@@ -33,7 +31,6 @@ namespace UnityEngine
 			}
 			set { mMaterial = value; }
 		}
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public Bounds bounds
 		{
 			get
