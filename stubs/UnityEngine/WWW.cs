@@ -18,7 +18,6 @@ namespace UnityEngine
 			catch (Exception e) { error = e.Message; }
 		}
 
-		public bool isDone { get { return true; } }
 		public string text { get { return bytes != null ? Encoding.UTF8.GetString(bytes) : null; } }
 
 		public void Dispose() { }
