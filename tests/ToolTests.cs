@@ -52,19 +52,23 @@ public class ToolTests : World
 	}
 
 	[Fact]
-	public void MonkeyStormPeltsTheBoardUntilItsShotsAreSpent()
+	public void MonkeyStormTutorialGrantsChargesAndItsStormPeltsTheBoard()
 	{
-		StartLevel(8);
-		Player.AddToolCharges(Game.ToolType.MonkeyStorm, 1);
+		StartLevel(8, tutorial: true);
 		Actor enemy = Enemies().Single();
+		Run("click Button_Ok", "click Button_Ok");					// the storm's story, then its grant
+		Assert.Equal(3, Player.GetToolAmountOwned(Game.ToolType.MonkeyStorm));
+		Assert.Equal("TutStatePointAtToolButton", TutorialState());
 
 		Run("click Button_Use_02");
 		Assert.True(Tool(2).IsActive());
-		WaitUntil(() => !Tool(2).IsActive() && Board.statusTilesSettled, 1200);
+		WaitUntil(() => !Tool(2).IsActive() && Board.statusTilesSettled && !GameTutorial.Instance.IsActive(), 1200);
 
 		Assert.True(GameControl.Score().CurrentScore() >= 1000, "score " + GameControl.Score().CurrentScore());
 		Assert.DoesNotContain(enemy, Enemies());			// a shot that lands on an enemy kills it
-		Assert.Equal(0, Player.GetToolAmountOwned(Game.ToolType.MonkeyStorm));
+		Assert.Equal(2, Player.GetToolAmountOwned(Game.ToolType.MonkeyStorm));
+		Assert.Contains("Tut_UseMonkeyStorm", Player.CompletedTutorials);
+		Assert.False(Board.IsBoardModeSet(Game.BoardMode.LimitedInput));		// the board is the player's again
 	}
 
 	[Fact]
@@ -166,7 +170,7 @@ public class ToolTests : World
 	[Fact]
 	public void FirstTutorialLeadsItsStepsAndIsNotShownAgain()
 	{
-		StartLevel(4);
+		StartLevel(4, tutorial: true);
 		Assert.True(GameTutorial.Instance.IsActive());
 		Assert.Equal("Zombies are coming! Match tiles to power up your hero and fight back.", PopupText());
 
@@ -186,7 +190,7 @@ public class ToolTests : World
 		Assert.Contains("Tut_Basics", Player.CompletedTutorials);
 		Run("click Button_Quit", "click Button_Quit", "frames 60");		// the HUD's, then the quit popup's
 		Assert.Equal("FrontEnd", Application.loadedLevelName);
-		StartLevel(4);
+		StartLevel(4, tutorial: true);
 		Assert.Equal(20, GameControl.Objectives().GetMovesRemaining());		// the level played anew
 		Assert.False(GameTutorial.Instance.IsActive());
 		Assert.Null(PopupText());
@@ -204,10 +208,12 @@ public class ToolTests : World
 
 	// ------------------------------------------------------------------ helpers
 
-	// A level by number, as the level info popup's Play asks for it; its objective reminder dismissed.
-	static void StartLevel(int level)
+	// A level by number, as the level info popup's Play asks for it; its objective reminder dismissed; its
+	// tutorial shown only when asked for.
+	static void StartLevel(int level, bool tutorial = false)
 	{
 		Run("frames 60");
+		if (!tutorial) GameTutorial.Instance.MarkAllTutorialsCompleted();
 		LbEventSys.Instance.Broadcast(LbEventID.LoadLevel, new LbEventData(level));
 		WaitUntil(() => GameControl.Instance.CurrentStateName() == "GameControlStatePlaying" && Board.statusTilesSettled, 600);
 		Run("click Button_Dismiss");

@@ -82,7 +82,11 @@ public class LbStateMachine : MonoBehaviour
 			InitStateMachine();
 
 		mQueue.Clear();
+		// the state left behind is exited first (a tutorial state lifts its input limit as it goes)
+		LbState left = mCurrentState;
 		mCurrentState = null;
+		if (left != null)
+			left.OnStateExit(LbEventID.NULL, null);
 		EnterInitialState();
 	}
 
