@@ -372,7 +372,15 @@ public static class LevelScene
 				if (actor.pathGridNodeCurrent != null)
 					sb.Append("  " + (actor.type == Actor.Type.Hero ? "hero" : "zombie") + " " + actor.pathGridNodeCurrent.mGPos.mCol + "," +
 						actor.pathGridNodeCurrent.mGPos.mRow + " health " + actor.currentHealth + "/" + actor.mHealthMax);
-		if (zones.HeroList.FirstItem() != null || zones.EnemyList.FirstItem() != null) sb.AppendLine();
+		// what lies under the tiles: falling hazards, slates
+		for (int row = 0; row < level.Rows(); row++)
+			for (int col = 0; col < level.Columns(); col++)
+			{
+				GameTile under = zones.SelectedGrid.GetItem(col, row).GetOwnedTileBySlot(GridTile.OwnedSlot.Underlay);
+				if (under != null && under.isInPlay && (under.IsDropTileHazard() || under.IsSlatePropTile() || under.IsGoalSlatePropTile()))
+					sb.Append("  " + (under.IsDropTileHazard() ? "hazard " : "slate ") + col + "," + row);
+			}
+		if (sb[sb.Length - 1] != '\n') sb.AppendLine();
 		// the HUD's captions with their amounts: "Score 60  Moves 9  Goal 60 / 300"
 		var labels = new System.Collections.Generic.Dictionary<string, string>();
 		foreach (UILabel label in MonoSingleton<UIController>.Instance.GetHud<InGameHud>().GetComponentsInChildren<UILabel>())
@@ -383,19 +391,24 @@ public static class LevelScene
 		return sb.AppendLine().ToString();
 	}
 
-	// '.' empty cell, '#' edge, '_' path; a game tile by its sprite; 'Z' an enemy, 'H' a hero standing on the cell.
+	// '.' empty cell, '#' edge, '_' path; a game tile by its sprite ('*' a bomb, '@' a rainbow bomb, 'D' a drop
+	// tile); 'Z' an enemy, 'H' a hero standing on the cell; '+' a powerup or treasure lying on it.
 	static char CellChar(GridTile grid)
 	{
 		if (grid == null) return ' ';
 		if (grid.assignedEnemy != null) return 'Z';
 		if (grid.assignedHero != null) return 'H';
 		if (grid.IsSolidEdgeGridTile()) return '#';
+		GameTile dropped = grid.GetOwnedTileBySlot(GridTile.OwnedSlot.PowerupDropped);
+		if (dropped != null && dropped.isInPlay) return '+';
+
 		if (grid.IsWalkableGridTile()) return '_';
 		GameTile tile = grid.GetOwnedGameTile();
 		if (tile == null || !tile.isInPlay) return '.';
 		int basic = Array.IndexOf(msBasic, tile.GetSprite() != null ? tile.GetSprite().spriteName : null);
 		if (basic >= 0) return tile.IsAnimationPlaying("TileAttract") ? char.ToLower(mcBasicChars[basic]) : mcBasicChars[basic];
-		return tile.IsComboGameTile() ? '*' : '?';
+		if (tile.IsComboGameTile()) return tile.mTileType == Tile.Type.ComboRainbowBomb ? '@' : '*';
+		return tile.IsDropTile() ? 'D' : '?';
 	}
 
 	/// <summary>Where a board cell is on the screen (for tap and drag).</summary>
