@@ -360,27 +360,28 @@ public static class LevelScene
 			return "(no board)\n";
 		LevelData level = MonoSingleton<LevelData>.Instance;
 		sb.AppendLine("level " + level.level + " \"" + level.title + "\" " + control.CurrentStateName());
+		var under = new StringBuilder();	// what lies under the tiles: falling hazards, slates
 		for (int row = 0; row < level.Rows(); row++)
 		{
 			sb.Append("  ");
 			for (int col = 0; col < level.Columns(); col++)
-				sb.Append(CellChar(zones.SelectedGrid.GetItem(col, row)));
+			{
+				GridTile grid = zones.SelectedGrid.GetItem(col, row);
+				sb.Append(CellChar(grid));
+				GameTile tile = grid != null ? grid.GetOwnedTileBySlot(GridTile.OwnedSlot.Underlay) : null;
+				if (tile != null && tile.isInPlay && (tile.IsDropTileHazard() || tile.IsSlatePropTile() || tile.IsGoalSlatePropTile()))
+					under.Append("  " + (tile.IsDropTileHazard() ? "hazard " : "slate ") + col + "," + row);
+			}
 			sb.AppendLine();
 		}
+		var notes = new StringBuilder();
 		foreach (ActorTracker actors in new[] { zones.HeroList, zones.EnemyList })
 			for (Actor actor = actors.FirstItem(); actor != null; actor = actors.NextItem())
 				if (actor.pathGridNodeCurrent != null)
-					sb.Append("  " + (actor.type == Actor.Type.Hero ? "hero" : "zombie") + " " + actor.pathGridNodeCurrent.mGPos.mCol + "," +
+					notes.Append("  " + (actor.type == Actor.Type.Hero ? "hero" : "zombie") + " " + actor.pathGridNodeCurrent.mGPos.mCol + "," +
 						actor.pathGridNodeCurrent.mGPos.mRow + " health " + actor.currentHealth + "/" + actor.mHealthMax);
-		// what lies under the tiles: falling hazards, slates
-		for (int row = 0; row < level.Rows(); row++)
-			for (int col = 0; col < level.Columns(); col++)
-			{
-				GameTile under = zones.SelectedGrid.GetItem(col, row).GetOwnedTileBySlot(GridTile.OwnedSlot.Underlay);
-				if (under != null && under.isInPlay && (under.IsDropTileHazard() || under.IsSlatePropTile() || under.IsGoalSlatePropTile()))
-					sb.Append("  " + (under.IsDropTileHazard() ? "hazard " : "slate ") + col + "," + row);
-			}
-		if (sb[sb.Length - 1] != '\n') sb.AppendLine();
+		notes.Append(under);
+		if (notes.Length > 0) sb.Append(notes).AppendLine();
 		// the HUD's captions with their amounts: "Score 60  Moves 9  Goal 60 / 300"
 		var labels = new System.Collections.Generic.Dictionary<string, string>();
 		foreach (UILabel label in MonoSingleton<UIController>.Instance.GetHud<InGameHud>().GetComponentsInChildren<UILabel>())
@@ -401,7 +402,6 @@ public static class LevelScene
 		if (grid.IsSolidEdgeGridTile()) return '#';
 		GameTile dropped = grid.GetOwnedTileBySlot(GridTile.OwnedSlot.PowerupDropped);
 		if (dropped != null && dropped.isInPlay) return '+';
-
 		if (grid.IsWalkableGridTile()) return '_';
 		GameTile tile = grid.GetOwnedGameTile();
 		if (tile == null || !tile.isInPlay) return '.';
