@@ -103,7 +103,7 @@ public static partial class Scenes
 	// scaled to the screen, looking at the scene's painted backdrop.
 	static partial void RegisterCutsceneScenes()
 	{
-		for (int i = 1; i <= 3; i++)
+		for (int i = 2; i <= 3; i++)
 		{
 			string name = "Cutscene" + i;
 			EngineLoop.RegisterScene(name, () =>

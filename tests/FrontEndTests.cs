@@ -1,4 +1,4 @@
-// The front end through the host: boot to the title, Play, the options and the back button.
+// The front end through the host: boot to the title, Play, the options, the back button and the cheat screen.
 using LansaLix.Audio;
 using LansaLix.FileSystem;
 using UnityEngine;
@@ -71,5 +71,22 @@ public class FrontEndTests : World
 		Assert.False(EngineLoop.QuitRequested);
 		Run("key Escape");
 		Assert.True(EngineLoop.QuitRequested);
+	}
+
+	[Fact]
+	public void CheatButtonsGiveBuxResetProgressAndCompleteTheTutorials()
+	{
+		Run("frames 60");
+		Player.Avatar = PlayerData.AvatarType.Female;
+		int bux = Player.Currency;
+		Run("click Button_GiveBux");
+		Assert.Equal(bux + AppConfig.Instance.DataManager.TuningBag.GetInt("currency_pack_amount_medium"), Player.Currency);
+
+		Run("click Button_ResetProgress", "click Button_Play");
+		Assert.IsType<ChooseAvatarScreen>(Screen);
+
+		Run("click Button_CompleteTutorials", "level 4");
+		Assert.Equal(4, LevelData.Instance.level);
+		Assert.False(GameTutorial.Instance.IsActive());
 	}
 }

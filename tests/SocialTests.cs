@@ -222,19 +222,19 @@ public class SocialTests : World
 	public void AnIntroCutscenePlaysBeforeItsLevel()
 	{
 		AvatarPicked();
-		AppConfig.Instance.DataManager.LevelDigest.GetDigestForLevelNumber(1).IntroCutsceneIndex = 1;   // the story opens on level 1
+		AppConfig.Instance.DataManager.LevelDigest.GetDigestForLevelNumber(1).IntroCutsceneIndex = 2;   // level 7's story, on level 1 (7 is behind a gate)
 		var scenes = new List<string>();
 		EngineLoop.SceneLoading += scenes.Add;
 		Run("click Button_Play", "click Button_Level", "click Button_Play", "frames 30");
 		Assert.Equal("GameControlStateCutscene", GameControl.Instance.CurrentStateName());
-		Assert.Equal(new[] { "Cutscene1" }, scenes);
-		Assert.Equal("The dead have risen from the old tombs and are marching on the village!", Label("Label_Text"));
+		Assert.Equal(new[] { "Cutscene2" }, scenes);
+		Assert.Equal("The heroes have pushed the zombies back to the ancient temple.", Label("Label_Text"));
 
 		Run("click Button_Continue", "click Button_Continue");
-		Assert.Equal("Match tiles to power up your heroes and drive the zombies back!", Label("Label_Text"));
+		Assert.Equal("Grab your tools, heroes. The real adventure starts now!", Label("Label_Text"));
 		Run("click Button_Continue");
 		Until(() => GameControl.Instance.CurrentStateName() == "GameControlStatePlaying");
-		Assert.Equal(new[] { "Cutscene1", "Chapter_01" }, scenes);
+		Assert.Equal(new[] { "Cutscene2", "Chapter_01" }, scenes);
 		Assert.Equal(1, LevelData.Instance.level);
 	}
 }

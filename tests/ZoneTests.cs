@@ -1,6 +1,6 @@
 // The board's zone mechanics through the host, each in the level built for it (Level010..015): scrolling,
 // doors, teleporters and the locked exit; drop tiles; falling treasure and ground hazards; falling hazards
-// and projectiles; props, slates and powerups.
+// and projectiles; props, slates and powerups, and the outro story of the level that tells one.
 using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
@@ -211,6 +211,28 @@ public class ZoneTests : World, ILbEventListener
 
 		Assert.Equal(moves + Board.PowerUpMoves, Goals.GetMovesRemaining());
 		Assert.Null(Board.GetGridTileAtGPos(2, 5).GetOwnedTileBySlot(GridTile.OwnedSlot.PowerupDropped));
+	}
+
+	[Fact]
+	public void TheWonTempleTellsItsOutroStoryOnTheWayToTheMap()
+	{
+		StartLevel(15);
+		Paint(Tile.MatchType.Matches_A, 3, 2, 5, 2, 4, 1);
+		Paint(Tile.MatchType.Matches_B, 4, 2);
+		Drag(4, 1, 4, 2);		// the statue
+		Paint(Tile.MatchType.Matches_A, 0, 2, 1, 2, 2, 3);
+		Paint(Tile.MatchType.Matches_B, 0, 3, 1, 3, 2, 2);
+		Drag(2, 3, 2, 2);		// runs along rows 2 and 3, over the four slates
+		WaitFor("GameControlStateGameOver", 1500);
+		var scenes = new List<string>();
+		EngineLoop.SceneLoading += scenes.Add;
+
+		Run("click Button_Next", "frames 30");
+		Assert.Equal("GameControlStateCutscene", GameControl.Instance.CurrentStateName());
+		Assert.Equal(new[] { "Cutscene3" }, scenes);
+		Run("click Button_Continue", "click Button_Continue", "frames 60");
+		Assert.Equal(new[] { "Cutscene3", "FrontEnd" }, scenes);
+		Assert.IsType<MapScreen>(UIController.Instance.CurrentScreen);
 	}
 
 	// ------------------------------------------------------------------ helpers
