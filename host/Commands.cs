@@ -64,11 +64,13 @@ public static class Commands
 				EngineLoop.Frames(200);
 				return "";
 			case "friend":
-				// "friend ID NAME SCORE...": a friend on the sign-in service who plays, her level scores on the Parse server
+				// "friend ID NAME SCORE...": a friend on the sign-in service who plays, her level scores (and their stars) on the Parse server
 				Facebook.Unity.FB.LocalStore.Friends.Add(new Facebook.Unity.LocalGraph.Friend { Id = w[1], FirstName = w[2], LastName = "", Installed = true });
 				var user = new Parse.ParseUser();
 				user["FacebookId"] = w[1];
 				user["LevelScores"] = w.Skip(3).Select(int.Parse).ToList();
+				var digest = Newtonsoft.Json.JsonConvert.DeserializeObject<LevelDigest>(System.IO.File.ReadAllText(Application.streamingAssetsPath + "/LevelDigest.json"));
+				user["LevelStars"] = w.Skip(3).Select((score, i) => digest.GetDigestForLevelNumber(i + 1)?.GetStarsForScore(int.Parse(score)) ?? 1).ToList();
 				user["HighestLevelCompletedIndex"] = w.Length - 3;
 				user.SaveAsync();
 				return "";

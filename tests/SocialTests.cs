@@ -108,10 +108,27 @@ public class SocialTests : World
 		Until(() => Player.HighestLevelCompletedIndex == 2);
 		Assert.Equal(650, Player.GetBestScoreForLevel(2));
 		Until(() => Social.IsLoggedIn);
+	}
 
-		Run("click Button_Options", "click Button_Info", "click Button_SocialLogout");
+	[Fact]
+	public void AReturningPlayerIsSignedInAtStartUntilSheLogsOut()
+	{
+		Run("frames 60", "click Button_Social");
+		Until(() => Social.IsLoggedIn);
+		FB.Reset();   // a new process: the sign-in service's memory is gone, what it keeps on the device stays
+		Restart();
+		Run("frames 60");
+		Until(() => Social.IsLoggedIn);
+		Run("click Button_Options", "click Button_Info");
+		Assert.Equal("UID: " + FB.LocalUserId, Label("Label_UserID"));
+
+		Run("click Button_SocialLogout");
 		Assert.False(Social.IsLoggedIn);
+		FB.Reset();
+		Restart();
+		Run("frames 60");
 		Assert.False(FB.IsLoggedIn);
+		Assert.False(Social.IsLoggedIn);
 	}
 
 	[Fact]

@@ -1,8 +1,10 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): FB, AccessToken, results, app event names.
-// A plain local sign-in service: login succeeds as one local user; graph calls are answered by FB.LocalStore
-// (see LocalGraph.cs); app events are recorded there. No network. Callbacks are delivered at once.
+// A plain local sign-in service: login succeeds as one local user, who stays signed in across runs (like the SDK's
+// access token on the device, a file under persistentDataPath, until LogOut); graph calls are answered by
+// FB.LocalStore (see LocalGraph.cs); app events are recorded there. No network. Callbacks are delivered at once.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -77,9 +79,18 @@ namespace Facebook.Unity
 			LocalStore = new LocalGraph();
 		}
 
+		// the signed-in user's granted permissions, kept on the device
+		static string TokenFile { get { return Application.persistentDataPath + "/FacebookAccessToken.json"; } }
+
+		static AccessToken Token(List<string> granted)
+		{
+			return new AccessToken { UserId = LocalUserId, TokenString = "local-token-" + LocalUserId, Permissions = granted };
+		}
+
 		public static void Init(InitDelegate onInitComplete)
 		{
 			IsInitialized = true;
+			AccessToken.CurrentAccessToken = File.Exists(TokenFile) ? Token(JsonConvert.DeserializeObject<List<string>>(File.ReadAllText(TokenFile))) : null;
 			if (onInitComplete != null) onInitComplete();
 		}
 
@@ -90,14 +101,19 @@ namespace Facebook.Unity
 			else
 			{
 				List<string> granted = permissions == null ? new List<string>() : permissions.ToList();
-				AccessToken.CurrentAccessToken = new AccessToken { UserId = LocalUserId, TokenString = "local-token-" + LocalUserId, Permissions = granted };
+				AccessToken.CurrentAccessToken = Token(granted);
+				File.WriteAllText(TokenFile, JsonConvert.SerializeObject(granted));
 				result.RawResult = JsonConvert.SerializeObject(new Dictionary<string, object> {
 					{ "user_id", LocalUserId }, { "access_token", AccessToken.CurrentAccessToken.TokenString }, { "granted_permissions", granted } });
 			}
 			if (callback != null) callback(result);
 		}
 
-		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+		public static void LogOut()
+		{
+			AccessToken.CurrentAccessToken = null;
+			File.Delete(TokenFile);
+		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
 		{
