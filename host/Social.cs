@@ -31,8 +31,10 @@ public static partial class Scenes
 		Move(scores, "PlayerInfoPanel", "Player1", "Player2", "Player3", "Player4");
 		Move(scores, "Button_Social", "Icon_Social", "Label_SocialConnect");
 		Move(scores, "FB_CallToAction", "Button_Social", "Label_ConnectCallToAction");
-		// the title's connect art and the map's count of requests sit on their buttons, which hide when not needed
+		// the title's connect art, the options screen's log-out art and the map's count of requests sit on their
+		// buttons, which hide when not needed
 		Move(prefabs[typeof(TitleScreen)], "Button_Social", "Button_BG_10", "Icon_Social", "Label_SocialConnect");
+		Move(prefabs[typeof(OptionsCreditsScreen)], "Button_SocialLogout", "Button_BG_10", "Icon_Social", "Label_SocialConnect");
 		Move(prefabs[typeof(MapScreen)], "Button_SocialRequests", "Label_RequestCount");
 		// the gate's buy button carries its own label (the video button has another of that name)
 		Move(prefabs[typeof(GatePopup)], "Button_BuyUnlock", "Label_Buy");

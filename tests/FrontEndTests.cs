@@ -44,7 +44,7 @@ public class FrontEndTests : World
 	[Fact]
 	public void MutedMusicAndDisabledNotificationsHoldOnTheNextRun()
 	{
-		Run("frames 60", "click Button_Options", "click Button_MuteMusic", "click Button_Options", "click Button_Info",
+		Run("frames 60", "click Button_Options", "click Button_MuteMusic", "click Button_Info",
 			"click Checkbox_Notifications", "click Button_Cancel");
 		Assert.IsType<TitleScreen>(Screen);
 

@@ -38,7 +38,7 @@ public class LevelTests : World
 	{
 		StartFirstLevel();
 
-		Run("click Button_Quit", "frames 60");
+		Run("click Button_Options", "click Button_Quit", "frames 60");
 		Assert.Equal("FrontEnd", Application.loadedLevelName);
 		Assert.IsType<MapScreen>(UIController.Instance.CurrentScreen);
 

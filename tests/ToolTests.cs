@@ -188,7 +188,7 @@ public class ToolTests : World
 
 		Assert.False(GameTutorial.Instance.IsActive());
 		Assert.Contains("Tut_Basics", Player.CompletedTutorials);
-		Run("click Button_Quit", "click Button_Quit", "frames 60");		// the HUD's, then the quit popup's
+		Run("click Button_Options", "click Button_Quit", "click Button_Quit", "frames 60");		// the HUD's options, then the quit popup's
 		Assert.Equal("FrontEnd", Application.loadedLevelName);
 		StartLevel(4, tutorial: true);
 		Assert.Equal(20, GameControl.Objectives().GetMovesRemaining());		// the level played anew
@@ -208,15 +208,15 @@ public class ToolTests : World
 
 	// ------------------------------------------------------------------ helpers
 
-	// A level by number, as the level info popup's Play asks for it; its objective reminder dismissed; its
-	// tutorial shown only when asked for.
+	// A level by number, as the level info popup's Play asks for it, a second into play; its tutorial shown
+	// only when asked for.
 	static void StartLevel(int level, bool tutorial = false)
 	{
 		Run("frames 60");
 		if (!tutorial) GameTutorial.Instance.MarkAllTutorialsCompleted();
 		LbEventSys.Instance.Broadcast(LbEventID.LoadLevel, new LbEventData(level));
 		WaitUntil(() => GameControl.Instance.CurrentStateName() == "GameControlStatePlaying" && Board.statusTilesSettled, 600);
-		Run("click Button_Dismiss");
+		Run("frames 30");
 	}
 
 	static void WaitUntil(Func<bool> done, int maxFrames)

@@ -1,5 +1,5 @@
 // Stand-in for ELAN (Easy Local Android Notifications for Unity): ELANNotification and EnumTimeType. Plain stand-in for
-// the device's local notifications: what is sent and cancelled is kept in static lists that can be read.
+// the device's local notifications: what is sent and cancelled is kept in static lists that can be read, and logged.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -33,11 +33,13 @@ public class ELANNotification : MonoBehaviour
 	{
 		scheduled.RemoveAll(n => n.ID == ID);
 		scheduled.Add(new Scheduled { ID = ID, title = title, message = message, delay = delay, delayTypeTime = delayTypeTime, sentAt = Time.time });
+		Debug.Log("Notification " + ID + " scheduled in " + delay + " s: " + title + " - " + message);
 	}
 
 	public void cancel()
 	{
 		scheduled.RemoveAll(n => n.ID == ID);
 		cancelled.Add(ID);
+		Debug.Log("Notification " + ID + " cancelled");
 	}
 }

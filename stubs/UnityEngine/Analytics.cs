@@ -1,6 +1,7 @@
 // Stand-in for Unity Analytics (UnityEngine.Analytics): records the events it is sent in public lists
-// (Analytics.Events, Analytics.Transactions) that tests read. No network.
+// (Analytics.Events, Analytics.Transactions) that tests read, and logs a line for each. No network.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Analytics
 {
@@ -17,13 +18,19 @@ namespace UnityEngine.Analytics
 
 		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
-			lock (Events) Events.Add(new AnalyticsEvent { Name = customEventName, Data = eventData == null ? null : new Dictionary<string, object>(eventData) });
+			Record(Events, "event", new AnalyticsEvent { Name = customEventName, Data = eventData == null ? null : new Dictionary<string, object>(eventData) });
 		}
 
 		public static void Transaction(string productId, decimal amount, string currency, string receiptPurchaseData, string signature)
 		{
-			lock (Transactions) Transactions.Add(new AnalyticsEvent { Name = productId, Data = new Dictionary<string, object> {
+			Record(Transactions, "transaction", new AnalyticsEvent { Name = productId, Data = new Dictionary<string, object> {
 				{ "amount", amount }, { "currency", currency }, { "receipt", receiptPurchaseData }, { "signature", signature } } });
+		}
+
+		static void Record(List<AnalyticsEvent> list, string kind, AnalyticsEvent recorded)
+		{
+			lock (list) list.Add(recorded);
+			Debug.Log("Analytics " + kind + " " + recorded.Name + (recorded.Data == null ? "" : ": " + string.Join(", ", recorded.Data.Select(p => p.Key + "=" + p.Value))));
 		}
 	}
 }
