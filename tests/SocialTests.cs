@@ -113,8 +113,8 @@ public class SocialTests : World
 	[Fact]
 	public void AReturningPlayerIsSignedInAtStartUntilSheLogsOut()
 	{
-		Run("frames 60", "click Button_Social");
-		Until(() => Social.IsLoggedIn);
+		Run("frames 60");
+		LogIn();
 		FB.Reset();   // a new process: the sign-in service's memory is gone, what it keeps on the device stays
 		Restart();
 		Run("frames 60");
