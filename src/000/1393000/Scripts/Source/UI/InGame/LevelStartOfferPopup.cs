@@ -93,6 +93,10 @@ public class LevelStartOfferPopup : ModalPopupBase, IBackButtonResponder
                 if (result == AdNetService.AdNetResponse.ClosedByUser)
                 {
                     UIUtil.SetInteractiveUiElementsEnabled(this.gameObject, true);
+                    if (!MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.MuteMusic)
+                    {
+                        MonoSingleton<AppConfig>.Instance.AudioSystem.SetVolume(LansaLix.Audio.VolumeGroup.Music, 1.0f);
+                    }
                 }
                 else
                 {
