@@ -115,13 +115,34 @@ namespace LansaLix.Audio
             // enumerate through all actively playing sources and change the interior of group to the newly requested target value
             foreach (Pair<AudioSource, VolumeGroup> pair in _playingAudioSources.Where(pair => pair.Second == group))
             {
-                pair.First.volume = newVolume;
+                pair.First.volume = newVolume * GetCueVolume(pair.First, group);
             }
 
             if (group == VolumeGroup.Music && MonoSingleton<AudioMusicComponent>.Instance != null)
             {
                 MonoSingleton<AudioMusicComponent>.Instance.Mute = (Math.Abs(newVolume) < 0.01f);
             }
+        }
+
+        private float GetCueVolume(AudioSource source, VolumeGroup group)
+        {
+            foreach (AudioRuntimeGroup runtimeGroup in _audioGroups.Values)
+            {
+                if (runtimeGroup.AudioGroup.VolumeGroup != group)
+                {
+                    continue;
+                }
+
+                for (int i = 0; i < runtimeGroup.NumClipsInGroup; ++i)
+                {
+                    if (source.clip == runtimeGroup.GetClipWithIndex(i))
+                    {
+                        return runtimeGroup.Volume;
+                    }
+                }
+            }
+
+            return 1.0f;
         }
 
         public void Update()
