@@ -98,7 +98,7 @@ public class MapNodeList : IEnumerable {
         bool foundCurrentLevel = false;
         foreach (MapNode node in _nodeList) {
             // Don't start looking for a gate until we've found the level passed in
-            if (!foundCurrentLevel && node.LevelIndex == currentLevel) {
+            if (!foundCurrentLevel && node.Type == MapNode.NodeType.Level && node.LevelIndex == currentLevel) {
                 foundCurrentLevel = true;
             }
             if (!foundCurrentLevel) {
