@@ -40,8 +40,8 @@ public class EnemySet : GameCollection
     // ---- METHODS ----
     public override void InitForLevel()
     {
-        //in case using reenit
-        if ( PoolManager.Pools.ContainsKey("Actors") )
+        //prefab pools can only be added once the Actors pool exists
+        if ( ! PoolManager.Pools.ContainsKey("Actors") )
         {
             return;
         }
