@@ -32,8 +32,8 @@ public class HeroSet : GameCollection
     // ---- METHODS ----
     public override void InitForLevel()
     {
-        //in case using reinit
-        if ( PoolManager.Pools.ContainsKey("Actors") )
+        //prefab pools can only be added once the Actors pool exists
+        if ( ! PoolManager.Pools.ContainsKey("Actors") )
         {
             return;
         }
