@@ -120,7 +120,7 @@ public class PathNodeTracker<T> : LbManagedArray<T> where T : PathNode, new()
 		{
 			T val = mList[mNextIndex];
 			int num = 0;
-			while (num < mCount && (!val.IsNodeOn() || val.IsNodeHibernated()))
+			while (num < mCount && (val == null || !val.IsNodeOn() || val.IsNodeHibernated()))
 			{
 				mNextIndex = ++mNextIndex % mCount;
 				val = mList[mNextIndex];
@@ -142,7 +142,7 @@ public class PathNodeTracker<T> : LbManagedArray<T> where T : PathNode, new()
 			T val = mList[mNextIndex];
 			mNextIndex = ++mNextIndex % mCount;
 			int num = 0;
-			while (num < mCount && (!val.IsNodeOn() || val.IsNodeHibernated()))
+			while (num < mCount && (val == null || !val.IsNodeOn() || val.IsNodeHibernated()))
 			{
 				val = mList[mNextIndex];
 				mNextIndex = ++mNextIndex % mCount;
@@ -165,8 +165,15 @@ public class PathNodeTracker<T> : LbManagedArray<T> where T : PathNode, new()
 			{
 				if (mList[i] == location)
 				{
-					int num = (i = (i + 1) % mCount);
-					return mList[num];
+					for (int j = 1; j <= mList.Length; j++)
+					{
+						int num = (i + j) % mList.Length;
+						if (mList[num] != null)
+						{
+							return mList[num];
+						}
+					}
+					return null;
 				}
 			}
 		}
