@@ -670,6 +670,10 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
 					}
 					if(zoneDestination == SelectedZone.mZoneID)
 					{
+						GameControl.Board().ClearBoardMode(Game.BoardMode.ZoneTransition);
+						MonoSingleton<UIController>.Instance.StartCoroutine(
+							MonoSingleton<UIController>.Instance.FadeBlack(true, 0.4f, null)
+						);
 						return;
 					}					
 					mTransitionID = zoneDestination;
@@ -932,6 +936,12 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
     
     private void OnDestroy()
     {
+		MonoSingleton<LbEventSys>.Instance.RemoveListener(this, LbEventID.CtrlGotoInitPlay);
+		MonoSingleton<LbEventSys>.Instance.RemoveListener(this, LbEventID.CtrlRestartPlay);
+		MonoSingleton<LbEventSys>.Instance.RemoveListener(this, LbEventID.CtrlContinuePlay);
+		MonoSingleton<LbEventSys>.Instance.RemoveListener(this, LbEventID.BoardPlayHasEnded);
+		MonoSingleton<LbEventSys>.Instance.RemoveListener(this, LbEventID.PlayerAwardPowerup);
+		MonoSingleton<LbEventSys>.Instance.RemoveListener(this, LbEventID.ZoneLockExit);
 		MonoSingleton<LbEventSys>.Instance.RemoveListener(this, LbEventID.ActorArrived);
 		MonoSingleton<LbEventSys>.Instance.RemoveListener(this, LbEventID.ActorDeath);
 		MonoSingleton<LbEventSys>.Instance.RemoveListener(this, LbEventID.ActorKillEnemiesInZone);
@@ -988,7 +998,7 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
 			{
 				mZones[i].transform.parent = null;
 				mZones[i].DeinitForLevel();
-				DestroyImmediate(mZones[i]);
+				DestroyImmediate(mZones[i].gameObject);
 				mZones[i] = null; 			
 			}
 		}
@@ -1025,7 +1035,7 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
 		{
 			tool.DeinitForLevel();
 			mToolTracker.RemoveItem(tool);
-			DestroyImmediate(tool);
+			DestroyImmediate(tool.gameObject);
 			tool = mToolTracker.NextItem();
 		}
 	}
