@@ -42,6 +42,19 @@ public class FrontEndTests : World
 	}
 
 	[Fact]
+	public void AnUnreadableSaveIsKeptBesideTheFreshPlayer()
+	{
+		System.IO.File.WriteAllText(mDataPath + "/LocalPlayer.json", "{ not json");
+		Restart();
+		Run("frames 60");
+
+		Assert.IsType<TitleScreen>(Screen);
+		string kept = mDataPath + "/LocalPlayer.unreadable.json";
+		System.Threading.SpinWait.SpinUntil(() => System.IO.File.Exists(kept), 2000);
+		Assert.Equal("{ not json", System.IO.File.ReadAllText(kept));
+	}
+
+	[Fact]
 	public void MutedMusicAndDisabledNotificationsHoldOnTheNextRun()
 	{
 		Run("frames 60", "click Button_Options", "click Button_MuteMusic", "click Button_Info",

@@ -22,6 +22,7 @@ namespace LansaLix.FileSystem
         public const string TUNING_BAG_URI = "{TuningData}/TuningBag.json";
         public const string LEVEL_DIGEST_URI = "{TuningData}/LevelDigest.json";
         public const string AUDIO_DEF_URI = "{TuningData}/AudioDef.json";
+        private const string LOCAL_PLAYER_BACKUP_URI = "{PersistentData}/LocalPlayer.unreadable.json";
 
         // the player data was replaced by remote data: screens showing it must refresh
         public event EventHandler CriticalPlayerDataUpdate;
@@ -140,6 +141,11 @@ namespace LansaLix.FileSystem
                 catch (Exception exception)
                 {
                     Debug.LogError("GameDataManager: cannot read " + uri + ": " + exception.Message);
+                    if (uri == LOCAL_PLAYER_URI && token.Success)
+                    {
+                        // keep the unreadable player file before a fresh player is written over it
+                        _fileSystem.Set(LOCAL_PLAYER_BACKUP_URI, token.Value);
+                    }
                 }
 
                 if (--_pendingLoads == 0)
