@@ -31,7 +31,7 @@ namespace LansaLix.FileSystem
             LifeRechargeTimeSpan = new TimeSpan(0, 0, 30, 0);
         }
 
-        public PlayerData(ParseUser user)
+        public PlayerData(ParseUser user) : this()
         {
             _parseUser = user;
         }
@@ -308,6 +308,10 @@ namespace LansaLix.FileSystem
                 }
                 LevelDigestData digest = MonoSingleton<AppConfig>.Instance.DataManager.LevelDigest.GetDigestForLevelNumber(levelIndex);
                 int starsEarned = digest != null ? digest.GetStarsForScore(score) : 1;
+                for (int i = LevelStars.Count; i <= index; i++)
+                {
+                    LevelStars.Add(1);
+                }
                 if (LevelStars[index] < starsEarned)
                 {
                     LevelStars[index] = starsEarned;
@@ -692,8 +696,8 @@ namespace LansaLix.FileSystem
             Lives = MAX_LIVES;
             if (remoteUser.ContainsKey("Lives") && remoteUser.ContainsKey("NextFreeLifeTimeUtc"))
             {
-                NextFreeLifeTimeUtc = remoteUser.Get<DateTime>("NextFreeLifeTimeUtc");
                 Lives = remoteUser.Get<int>("Lives");
+                NextFreeLifeTimeUtc = remoteUser.Get<DateTime>("NextFreeLifeTimeUtc");
             }
 
             // reset the uncommitted deltas
