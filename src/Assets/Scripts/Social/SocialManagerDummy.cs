@@ -732,7 +732,16 @@ namespace LansaLix.Social
                         {
                             foreach (FacebookRequest fbRequest in pendingRequestsFromFB.Requests)
                             {
-                                SocialRequestData requestData = JsonConvert.DeserializeObject<SocialRequestData>(fbRequest.Data);
+                                SocialRequestData requestData = null;
+                                try
+                                {
+                                    requestData = JsonConvert.DeserializeObject<SocialRequestData>(fbRequest.Data);
+                                }
+                                catch (Exception) { }
+                                if (requestData == null)
+                                {
+                                    continue;
+                                }
                                 SocialFriendWithApp friend = SocialFriendWithAppList.Find(delegate (SocialFriendWithApp friendGeneric) {
                                     return (friendGeneric.UserId == fbRequest.Sender.FacebookId);
                                 });
