@@ -30,6 +30,7 @@ public static class Extensions
 	    // Prevent short animations from causing problems
 	    if (time < 0.016f)
 	    {
+		    panel.alpha = targetAlpha;
 		    yield break;
 	    }
 		    
