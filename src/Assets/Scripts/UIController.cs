@@ -115,7 +115,7 @@ public class UIController : MonoSingleton<UIController>, ILbEventListener
         }
 
         // Enter new screen
-        ScreenBase screenRequested = _screens.First(s => s is T);
+        ScreenBase screenRequested = _screens.FirstOrDefault(s => s is T);
         if (screenRequested == null)
         {
             return;
@@ -173,7 +173,7 @@ public class UIController : MonoSingleton<UIController>, ILbEventListener
 
     public T GetHud<T>() where T : WidgetBase
     {
-        WidgetBase foundHud = _huds.First(hud => hud is T);
+        WidgetBase foundHud = _huds.FirstOrDefault(hud => hud is T);
         if (foundHud == null)
         {
             return null;
@@ -278,7 +278,7 @@ public class UIController : MonoSingleton<UIController>, ILbEventListener
 
     public void SetScreenButtonsEnabled<T>(bool screenButtonsEnabled) where T : ScreenBase
     {
-        T screen = _screens.First(s => s is T) as T;
+        T screen = _screens.FirstOrDefault(s => s is T) as T;
         if (screen != null)
         {
             screen.AllButtonsEnabled = screenButtonsEnabled;
@@ -381,7 +381,7 @@ public class UIController : MonoSingleton<UIController>, ILbEventListener
         }
 
         // Enter new screen
-        ScreenBase screenRequested = _screens.First(s => s is T);
+        ScreenBase screenRequested = _screens.FirstOrDefault(s => s is T);
         if (screenRequested == null)
         {
             _isScreenTransitioning = false;
