@@ -215,6 +215,18 @@ public class SocialTests : World
 	}
 
 	[Fact]
+	public void ARewardedAdClosedEarlyGrantsNothingAndTheMusicPlaysOn()
+	{
+		AvatarPicked();
+		Advertisement.Result = ShowResult.Skipped;
+		try { Run("click Button_Play", "click Button_FreeCoins"); }
+		finally { Advertisement.Result = ShowResult.Finished; }
+
+		Assert.Equal(0, Player.Currency);
+		Assert.False(LansaLix.Audio.AudioMusicComponent.Instance.Mute);
+	}
+
+	[Fact]
 	public void ALostLevelWithNotificationsDisabledSchedulesNone()
 	{
 		AvatarPicked(player =>

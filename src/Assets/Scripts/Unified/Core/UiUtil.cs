@@ -71,7 +71,7 @@ public static class UIUtil
                 field.SetValue( instance, singleLinkageValue );
             }
             else {
-                property.GetSetMethod().Invoke( instance, new object[] { singleLinkageValue } );
+                property.GetSetMethod( true ).Invoke( instance, new object[] { singleLinkageValue } );
             }
         }
     }
@@ -330,6 +330,9 @@ public static class UIUtil
                     ((MonoSingleton<AppConfig>.Instance.DataManager)).SaveLocalPlayer();
                     ((MonoSingleton<UIController>.Instance.GetWidget<AdRewardPopupWidget>() )).OpenPopup(reward, () => SetInteractiveUiElementsEnabled( initiatingObject, true ) );
                 }
+                else {
+                    SetInteractiveUiElementsEnabled( initiatingObject, true );
+                }
                 if( !MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.MuteMusic ) {
                     MonoSingleton<AppConfig>.Instance.AudioSystem.SetVolume( LansaLix.Audio.VolumeGroup.Music, 1f );
                 }
@@ -338,6 +341,9 @@ public static class UIUtil
                 var error = (AdNetService.AdNetResponse)( int )videoAdResult.Error;
                 if( error == AdNetService.AdNetResponse.ClosedByUser ) {
                     SetInteractiveUiElementsEnabled( initiatingObject, true );
+                    if( !MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.MuteMusic ) {
+                        MonoSingleton<AppConfig>.Instance.AudioSystem.SetVolume( LansaLix.Audio.VolumeGroup.Music, 1f );
+                    }
                 }
                 else {
                     MonoSingleton<UIController>.Instance.GetWidget<GenericPopupWidget>().OpenPopup( Localization.Get( "TXTID_VIDEO_FAILED_TITLE" ), Localization.Get( "TXTID_VIDEO_FAILED_BODY" ), true, () => {
@@ -496,7 +502,8 @@ public static class UIUtil
         }
 
         if( typeof( GameObject ) == type ) { return gameObject; }
-		return gameObject.GetComponent( type ) ?? gameObject.AddComponent( type );
+		var component = gameObject.GetComponent( type );
+		return ( component != null ) ? component : gameObject.AddComponent( type );
     }
 
 	static GameObject GetGameObject( string queryString, Transform transform )
