@@ -85,11 +85,13 @@ public class LbPersistentDataTable
 	public void DeleteKey(string key) 
 	{ 
 		mDataTable.Remove(key);
+		mbTableChanged = true;
 	}
 
 	public void Clear() 
 	{ 
 		mDataTable.Clear(); 
+		mbTableChanged = true;
 	}
 	
 	public void SetString(string key, string value) 
