@@ -264,11 +264,11 @@ public class LbResource : MonoBehaviour
 			
 			if (type == ResourceType.AssetData)
 			{
-				fullPathName = Application.dataPath + "/Resources/" + subpathName;
+				fullPathName = Application.dataPath + "/Resources/" + Path.ChangeExtension(subpathName, "json");
 			}
 			else if (type == ResourceType.PlayerData)
 			{
-				fullPathName = Application.persistentDataPath + "/" + subpathName;
+				fullPathName = Application.persistentDataPath + "/" + Path.ChangeExtension(subpathName, "json");
 			}
 			
 			if (File.Exists(fullPathName))
