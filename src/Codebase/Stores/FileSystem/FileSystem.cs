@@ -114,7 +114,7 @@ namespace LansaLix.FileSystem
         {
             string fileDescriptionURI = uri;
 			outFileDescription = _fileDescriptions.Where(fileDescription => fileDescriptionURI.Contains(fileDescription.URI))
-															.OrderByDescending(fileDescription => fileDescription.URI.Length).LastOrDefault();
+															.OrderByDescending(fileDescription => fileDescription.URI.Length).FirstOrDefault();
 
             return outFileDescription != null;
         }
