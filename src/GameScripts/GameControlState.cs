@@ -62,7 +62,7 @@ public class GameControlStateInitialLoad : GameControlStateBase
         if (sceneType == Game.SceneType.TitleScreen)
             QueueInternalEvent(LbEventID.CtrlGotoFrontEnd);
         else
-            QueueInternalEvent(LbEventID.CtrlGotoPrePlay);
+            QueueInternalEvent(LbEventID.CtrlGotoPrePlay, new LbEventData { miParam0 = MonoSingleton<LevelData>.Instance.level });
     }
     
 
