@@ -191,7 +191,7 @@ public class ToolButtonWidget : WidgetBase
         {
             return;
         }
-        if (_linkedTool.mActivateType == HeroAbility.ActivationType.Consumable)
+        if (_linkedTool.mActivateType == HeroAbility.ActivationType.Consumable && _plusIcon != null)
         {
             int amount =
                 AppConfig.Instance.DataManager.LocalPlayerData.GetToolAmountOwned(_linkedTool.GetToolType());
