@@ -338,7 +338,7 @@ public class GameCollectionVFX : MonoBehaviour, ILbEventListener
 		var vfxPrefab = FindTileVFXPrefab(name, effectType);
 		if (vfxPrefab != null)
 		{
-			AttachVFX(tile, vfxPrefab);
+			return (AttachVFX(tile, vfxPrefab));
 		}
 		
 		return (vfxPrefab);
