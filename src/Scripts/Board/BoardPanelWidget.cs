@@ -150,8 +150,8 @@ public class BoardPanelWidget : MonoBehaviour {
 	// to multiples of LevelData.msMaxColumnsOnScreen
 	public void ResetScrollPosToShowGPos( GridPos gpos ) {
 		// we know that we're in screen coords at level init
-		int columnInit = ( (int)(gpos.mCol / LevelData.msMaxColumnsOnScreen) ) * ( LevelData.msMaxColumnsOnScreen - 1 );
-		int rowInit = ( (int)(gpos.mRow / LevelData.msMaxRowsOnScreen) ) * ( LevelData.msMaxRowsOnScreen - 1 );
+		int columnInit = ( (int)(gpos.mCol / LevelData.msMaxColumnsOnScreen) ) * LevelData.msMaxColumnsOnScreen;
+		int rowInit = ( (int)(gpos.mRow / LevelData.msMaxRowsOnScreen) ) * LevelData.msMaxRowsOnScreen;
 		ResetScrollPos( columnInit, rowInit );
 	}
 
