@@ -170,11 +170,14 @@ public class BoardStateZoneScroll : BoardStateBase
 	public override void OnStateEnter(LbEventID eventID, LbEventData data)
 	{
 		if (data == null) {
+			mUIPanelWidget = null;
 			QueueInternalEvent(LbEventID.ZoneScrollEnd, null);
+			return;
 		}
 		mUIPanelWidget = GameControl.ZoneManager().SelectedZone.GetUIPanelWidget();
 		if (mUIPanelWidget == null) {
 			QueueInternalEvent(LbEventID.ZoneScrollEnd, null);
+			return;
 		}
 		if (!mUIPanelWidget.ScrollPanelBegin(data.miParam0, data.miParam1)) {
 			QueueInternalEvent(LbEventID.ZoneScrollEnd, null);
@@ -185,7 +188,7 @@ public class BoardStateZoneScroll : BoardStateBase
 
 	public override void OnStateUpdate()
 	{
-		if (!mUIPanelWidget.ScrollPanel()) {
+		if (mUIPanelWidget != null && !mUIPanelWidget.ScrollPanel()) {
 			QueueInternalEvent(LbEventID.ZoneScrollEnd, null);
 		}
 	}
@@ -193,7 +196,9 @@ public class BoardStateZoneScroll : BoardStateBase
 	public override void OnStateExit(LbEventID eventID, LbEventData data)
 	{
 		GameControl.Board().ClearBoardMode(Game.BoardMode.ZoneScroll);
-		mUIPanelWidget.ScrollPanelEnd();
+		if (mUIPanelWidget != null) {
+			mUIPanelWidget.ScrollPanelEnd();
+		}
 		GameControl.ZoneManager().OnZoneScrollCompleted();
 	}
 }
