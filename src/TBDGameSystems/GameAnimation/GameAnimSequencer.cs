@@ -341,6 +341,7 @@ public class GameAnimSequencer : MonoBehaviour
 				}
 				else
 				{
+					mAlphaCurrent = 1.0f;
 					BlinkEnd ();
 				}
 			}
