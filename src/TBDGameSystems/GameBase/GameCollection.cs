@@ -55,7 +55,7 @@ public class GameCollection : MonoBehaviour
 			{
 				if (setArray[ i ] 	!= null  )
 				{
-					nameList[ i ] = setArray[ i ].gameObject.name;
+					nameList[ nameCount ] = setArray[ i ].gameObject.name;
 					nameCount++;
 				}
 			}
