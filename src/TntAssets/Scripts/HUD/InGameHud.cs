@@ -468,6 +468,7 @@ public class InGameHud : WidgetBase, IBackButtonResponder, ILbEventListener
                 {
                     sprite.color = new Color32(128, 128, 128, 255);
                 });
+                System.Array.Clear(_hasShownEarnedStarVfx, 0, _hasShownEarnedStarVfx.Length);
 
                 return true;
             case LbEventID.CtrlQuit:
