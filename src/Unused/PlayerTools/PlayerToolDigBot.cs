@@ -63,6 +63,10 @@ public class PlayerToolDigBot : HeroAbility {
 				}
 			}
 		}
+
+		// Nothing was fired, so nothing will arrive to finish the tool.
+		if ( mTrackedProjectile == null )
+			OnUseButtonFinish( );
 	}
 
 	protected override void OnUseButtonFinish( ) {
