@@ -27,7 +27,7 @@ public class PlayerToolDropAnvil : HeroAbility {
 					EventTile eTile = data.AsType< EventTile >( );
 					if ( eTile != null ) {
 						GridTile gtSender = eTile.mGridTile;
-						GridTile gtTarget = GameControl.Board().GetLowestGridTile( gtSender.mGPos.mCol ); 
+						GridTile gtTarget = ( gtSender != null ) ? GameControl.Board().GetLowestGridTile( gtSender.mGPos.mCol ) : null; 
 						if ( gtSender != null && gtTarget != null ) {
 							TileSet.ID gtsid = TileSet.ID.DropTile01;
 							mTrackedProjectile = GameControl.Board().FireProjectile( gtsid, gtSender.GetPosition( ),
