@@ -342,7 +342,7 @@ public class TileSet : GameCollection
 		// Have to break Instance().ChangeTileSetID into two pieces to have 2 depths associated with level.
 		// Do not change the tile sprite name unless explicitly asked to.
 		// NOTE:  This function shares some similarity withe GameCollection::RestoreOriginalSprite(...)
-		if( tilesetID < 0 )
+		if( tilesetID < 0 || tilesetID >= TileSet.ID.COUNT )
 			return false;
 
 		// NOTE:  The reason why this function(s) are not in in Tile.cs
