@@ -62,7 +62,7 @@ public abstract class LbState : ILbEventListener
 
 		[System.NonSerialized]
 		public bool bShowParams;
-		public ParamDef defaultParams;
+		public ParamDef defaultParams = new ParamDef();
 
 		public void Clear()
 		{
