@@ -53,7 +53,11 @@ public class UnityMainThreadRunner : MonoBehaviour
 
 	void Update()
 	{
-		while (true)
+		int count;
+		lock (msActions)
+			count = msActions.Count;
+
+		while (count-- > 0)
 		{
 			Action action;
 			lock (msActions)
