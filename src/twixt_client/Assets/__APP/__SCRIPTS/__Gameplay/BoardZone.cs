@@ -1112,7 +1112,11 @@ public class BoardZone : MonoBehaviour, ILbEventListener
 			}
 			else
 			{
-				gridNode = PickNextActorSpawnNode( Actor.Type.Hero );
+				gridNode = GetHeroStartPathNode();
+			}
+			if ( gridNode == null )
+			{
+				return( null );
 			}
 
 			hero = heroSet.SpawnInstance( heroToSpawn );
@@ -1302,6 +1306,7 @@ public class BoardZone : MonoBehaviour, ILbEventListener
 			{
 				actor.SetTarget( closestActor );
 				actor.StartPathFollowing( closestActor.mCurrentGridPathNode );
+				return( true );
 			}
 		}
 
