@@ -531,27 +531,27 @@ public class GameCollectionVFX : MonoBehaviour, ILbEventListener
 	{
 		if (vfxPrefab != null)
 		{
-			var obj = PoolManager.Pools["ActorVFXPool"].Spawn(vfxPrefab.transform, pos, vfxPrefab.transform.localRotation);
-			if (obj != null)
+			var vfxXform = PoolManager.Pools["ActorVFXPool"].Spawn(vfxPrefab.transform, pos, vfxPrefab.transform.localRotation);
+			if (vfxXform != null)
 			{
-				if (obj.GetComponent<ParticleSystem>() != null)
+				if (vfxXform.GetComponent<ParticleSystem>() != null)
 				{
-					int index = maVFXInstActor.AddItem(obj.GetComponent<ParticleSystem>());
+					int index = maVFXInstActor.AddItem(vfxXform.GetComponent<ParticleSystem>());
 					if (maVFXInstActor.IsValidItemIndex(index))
 					{
 						if (parentToActor)
 						{
-							ParentVFX(vfxPrefab, obj.GetComponent<ParticleSystem>(), actor.transform);
+							ParentVFX(vfxPrefab, vfxXform.GetComponent<ParticleSystem>(), actor.transform);
 						}
 							
-						obj.GetComponent<ParticleSystem>().time = 0.0f;
-						obj.GetComponent<ParticleSystem>().Play();
+						vfxXform.GetComponent<ParticleSystem>().time = 0.0f;
+						vfxXform.GetComponent<ParticleSystem>().Play();
 						
-						return (obj.GetComponent<ParticleSystem>());
+						return (vfxXform.GetComponent<ParticleSystem>());
 					}
 				}
 				
-				PoolManager.Pools["ActorVFXPool"].Despawn(obj);
+				PoolManager.Pools["ActorVFXPool"].Despawn(vfxXform);
 			}
 		}
 		
@@ -752,24 +752,24 @@ public class GameCollectionVFX : MonoBehaviour, ILbEventListener
 	{
 		if ((tile != null) && (vfxPrefab != null))
 		{
-			var obj = PoolManager.Pools["TileVFXPool"].Spawn(vfxPrefab.transform, Vector3.zero, rotation);
-			if (obj != null)
+			var vfxXform = PoolManager.Pools["TileVFXPool"].Spawn(vfxPrefab.transform, Vector3.zero, rotation);
+			if (vfxXform != null)
 			{
-				if (obj.GetComponent<ParticleSystem>() != null)
+				if (vfxXform.GetComponent<ParticleSystem>() != null)
 				{
-					int index = maVFXInstTile.AddItem(obj.GetComponent<ParticleSystem>());
+					int index = maVFXInstTile.AddItem(vfxXform.GetComponent<ParticleSystem>());
 					if (maVFXInstTile.IsValidItemIndex(index))
 					{
-						ParentVFX(vfxPrefab, obj.GetComponent<ParticleSystem>(), tile.transform);
+						ParentVFX(vfxPrefab, vfxXform.GetComponent<ParticleSystem>(), tile.transform);
 						
-						obj.GetComponent<ParticleSystem>().time = 0.0f;
-						obj.GetComponent<ParticleSystem>().Play();
+						vfxXform.GetComponent<ParticleSystem>().time = 0.0f;
+						vfxXform.GetComponent<ParticleSystem>().Play();
 						
-						return (obj.GetComponent<ParticleSystem>());
+						return (vfxXform.GetComponent<ParticleSystem>());
 					}
 				}
 				
-				PoolManager.Pools["TileVFXPool"].Despawn(obj);
+				PoolManager.Pools["TileVFXPool"].Despawn(vfxXform);
 			}
 		}
 		

@@ -444,10 +444,10 @@ public class HeroAbility : MonoBehaviour, ILbEventListener
 
                 bool isMaxedOut = (Mathf.Abs(mCurrentPoints - pointTotalToActivate) < 0.01f);
 
-                MatchTracker mt = GameControl.Board().mMatchTracker;
-                if (mt != null && mt.HaveMatches())
+                MatchTracker matchTracker = GameControl.Board().mMatchTracker;
+                if (matchTracker != null && matchTracker.HaveMatches())
                 {
-                    SetPoints(mCurrentPoints + mt.matchCountTotal);
+                    SetPoints(mCurrentPoints + matchTracker.matchCountTotal);
                 }
                 
 				// temp whip tutorial backup if the proper override noting fails

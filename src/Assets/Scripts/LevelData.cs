@@ -722,7 +722,7 @@ public class LevelData : MonoSingleton<LevelData> {
 
 	public bool IsSpawnerActiveForWave( Game.SpawnerID spawnerID, Game.SpawnWaveID waveID = 0 )
 	{
-		if ( LbUtil.INRANGE( ( int ) waveID, 1, 5 ) ) {
+		if ( LbUtil.INRANGE( ( int ) waveID, 1, msMaxWaves ) ) {
 			if ( ( maSpawnWaves[ (int) waveID - 1 ].mActiveSpawnerIDs & spawnerID ) == spawnerID ) {
 				return ( true );
 			}
@@ -837,7 +837,7 @@ public class LevelData : MonoSingleton<LevelData> {
 						}
 					}
 					// Evenly population all tiles that have been defined in maBasicTileWeight[]:
-					int weightElem = ( countSpritesSet > 0 ) ? ( ( 100 ) / countSpritesSet ) : 0;
+					int weightElem = ( countSpritesSet > 0 ) ? ( 100 / countSpritesSet ) : 0;
 					for ( int weight = 0; weight < TileSet.msCountBasicTiles; weight++ ) {
 						id = TileSet.BasicTileIDFirst + weight;
 						if ( data.GetTileSet( ).GetSpriteName( id ) != null ) {

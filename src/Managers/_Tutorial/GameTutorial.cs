@@ -37,10 +37,10 @@ public class GameTutorial : MonoSingleton<GameTutorial>, ILbEventListener
             return true;    // cant find tut..so it must already be complete since this is guaranteed data
         }
 
-        int currentLevelIndex = MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.HighestLevelCompletedIndex;
+        int highestCompletedLevelIndex = MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.HighestLevelCompletedIndex;
 
         // treated as completed once the player has already progressed to or past this level
-        return MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.CompletedTutorials.Contains(tutName) || !( currentLevelIndex < levelIndex );
+        return MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.CompletedTutorials.Contains(tutName) || !( highestCompletedLevelIndex < levelIndex );
     }
 	//------------------------------------------------------
     public bool PrepareTutorial(string tutName)

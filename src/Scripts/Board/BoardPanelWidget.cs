@@ -62,7 +62,7 @@ public class BoardPanelWidget : MonoBehaviour {
 	}
 
 	public void Init( BoardZone zoneOwner, int columns, int rows ) {
-		UIUtil.InjectLinkages( (BoardPanelWidget)this );
+		UIUtil.InjectLinkages( this );
 		mUiPanel = GetComponent<UIPanel>();
 		mBoardFrameXform = mBoardFrameSprite.transform;
 		mBoardXform = mUiPanel.transform;
@@ -150,8 +150,8 @@ public class BoardPanelWidget : MonoBehaviour {
 	// to multiples of LevelData.msMaxColumnsOnScreen
 	public void ResetScrollPosToShowGPos( GridPos gpos ) {
 		// we know that we're in screen coords at level init
-		int columnInit = ( (int)(gpos.mCol / LevelData.msMaxColumnsOnScreen) ) * LevelData.msMaxColumnsOnScreen;
-		int rowInit = ( (int)(gpos.mRow / LevelData.msMaxRowsOnScreen) ) * LevelData.msMaxRowsOnScreen;
+		int columnInit = ( gpos.mCol / LevelData.msMaxColumnsOnScreen ) * LevelData.msMaxColumnsOnScreen;
+		int rowInit = ( gpos.mRow / LevelData.msMaxRowsOnScreen ) * LevelData.msMaxRowsOnScreen;
 		ResetScrollPos( columnInit, rowInit );
 	}
 

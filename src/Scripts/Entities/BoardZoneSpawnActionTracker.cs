@@ -102,12 +102,12 @@ public class SpawnActionTracker
 			 i < spawnLimit && i < MonoSingleton<LevelData>.Instance.mMaxZombiesPerZone;
 			 ++i)
 		{
-			Actor origin = zone.SpawnActor(Actor.Type.Enemy, specificLocation);
-			if (origin != null) {
+			Actor spawnedActor = zone.SpawnActor(Actor.Type.Enemy, specificLocation);
+			if (spawnedActor != null) {
 				// Needs to happen inside the loop in case we run out of tiles and nothing is spawned.
 				mTotalSpawnCount++;
 
-				origin.OnAppearedFromSpawner();
+				spawnedActor.OnAppearedFromSpawner();
 			}
 
 			if (MonoSingleton<LevelData>.Instance.mSpawnMethod == Game.SpawnRate.Waves

@@ -29,8 +29,7 @@ public class PlayerToolDropAnvil : HeroAbility {
 						GridTile gtSender = eTile.mGridTile;
 						GridTile gtTarget = ( gtSender != null ) ? GameControl.Board().GetLowestGridTile( gtSender.mGPos.mCol ) : null; 
 						if ( gtSender != null && gtTarget != null ) {
-							TileSet.ID gtsid = TileSet.ID.DropTile01;
-							mTrackedProjectile = GameControl.Board().FireProjectile( gtsid, gtSender.GetPosition( ),
+							mTrackedProjectile = GameControl.Board().FireProjectile( TileSet.ID.DropTile01, gtSender.GetPosition( ),
 																					 gtTarget.GetPosition( ), null );
 							if ( mTrackedProjectile != null ) {
 								// Some specific projectile handling.

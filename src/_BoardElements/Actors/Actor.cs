@@ -508,19 +508,19 @@ public void ResetHealth()
 /// applies damage to me, relays health updates, returns change in health
 public virtual int ChangeHealth(int delta)
 {
-    int deltaStart = mHealthCurrent;
+    int healthStart = mHealthCurrent;
     mHealthCurrent += delta;
     mHealthCurrent = Mathf.Clamp(mHealthCurrent, 0, mHealthMax);
     /// relay the delta
-    if (deltaStart > 0 && mHealthCurrent == 0) {
+    if (healthStart > 0 && mHealthCurrent == 0) {
         GameEventSys.evtActor.Broadcast(LbEventID.ActorDeath, this);
         SendToStateMachine(LbEventID.ActorDeath, GameEventSys.evtActor, true);
-    } else if (deltaStart > 0 && mHealthCurrent > 0) {
+    } else if (healthStart > 0 && mHealthCurrent > 0) {
         if (SendToStateMachine(LbEventID.ActorDamaged, GameEventSys.evtActor, true) == false) {
             OnDamaged();
         }
     }
-    return (mHealthCurrent - deltaStart);
+    return (mHealthCurrent - healthStart);
 }
 /// handle a custom matching business rule
 public virtual int ApplyMatchDamage(Game.MatchAward award, Tile.MatchType matchTypeOfAward)

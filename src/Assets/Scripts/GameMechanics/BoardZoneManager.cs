@@ -93,7 +93,7 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
 		// others starting tools
 		if(MonoSingleton<LevelData>.Instance.maStarterTool != null && MonoSingleton<LevelData>.Instance.maStarterToolCount != null )
 		{
-			for(int i = 0; i<(int)MonoSingleton<LevelData>.Instance.maStarterTool.Length; i++)
+			for(int i = 0; i<MonoSingleton<LevelData>.Instance.maStarterTool.Length; i++)
 			{
 				if(MonoSingleton<LevelData>.Instance.maStarterTool[i] != Game.ToolType.NONE)
 				{
@@ -154,16 +154,16 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
 	
 	public GridTile RetrievePooledGridTile()
 	{
-		GridTile TileBuf = null;
+		GridTile tile = null;
 		if(mPoolGridTiles != null)
 		{
-			TileBuf = (GridTile)mPoolGridTiles.Retrieve();
-			if(TileBuf != null)
+			tile = mPoolGridTiles.Retrieve();
+			if(tile != null)
 			{
-				TileBuf.OnSpawned();
+				tile.OnSpawned();
 			}
 		}
-		return TileBuf;
+		return tile;
 	}
 	
 	public void ReleasePooledGridTile(GridTile tile)
@@ -183,8 +183,7 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
 		if(mPoolGridTiles != null)
 		{
 			// Don't just do a clear here, we need to call OnDespawned on these tiles to reset
-			var list = mPoolGridTiles.ToList;
-			foreach(var tile in list)
+			foreach(var tile in mPoolGridTiles.ToList)
 			{
 				ReleasePooledGridTile(tile);
 			}
@@ -193,23 +192,23 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
 	
 	public GridTile AllocGridTileAtGPos(UIGrid UiGridBoard, int col, int row, bool addCollider = false)
 	{		
-		var TileSet = MonoSingleton<LevelData>.Instance.GetTileSet();
+		var tileSet = MonoSingleton<LevelData>.Instance.GetTileSet();
 		if (UiGridBoard != null)
 		{
-			var Tile = RetrievePooledGridTile();
-			if (Tile != null)
+			var gridTile = RetrievePooledGridTile();
+			if (gridTile != null)
 			{
-				Tile.transform.parent = UiGridBoard.transform;
-				UISprite sprite = Tile.GetSprite();
+				gridTile.transform.parent = UiGridBoard.transform;
+				UISprite sprite = gridTile.GetSprite();
 				if(sprite != null)
 				{
-					TileSet.ApplySpriteAtlasInUseToSprite(sprite);
+					tileSet.ApplySpriteAtlasInUseToSprite(sprite);
 				}
 				if(addCollider)
 				{
-					NGUITools.AddWidgetCollider(Tile.gameObject);
+					NGUITools.AddWidgetCollider(gridTile.gameObject);
 				}
-				return Tile;
+				return gridTile;
 			}
 		}
 		return null;
@@ -453,8 +452,7 @@ public class BoardZoneManager : MonoBehaviour, ILbEventListener
 		BoardZone zoneSearch = GetZone(zoneID);
 		if(zoneSearch != null)
 		{
-			Actor actorFound = zoneSearch.GetActor(type);
-			return actorFound;
+			return zoneSearch.GetActor(type);
 		}
 		return null;
     }

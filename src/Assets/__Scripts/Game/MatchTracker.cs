@@ -439,7 +439,7 @@ public class MatchTracker {
 				}
 				float pitch = 1.0f;
 				for (int i = 0; i < numInARow; i++)
-					pitch *= (float)Mathf.Pow(2, 1.0f / 12.0f);
+					pitch *= Mathf.Pow(2, 1.0f / 12.0f);
 				MonoSingleton<AppConfig>.Instance.AudioSystem.Play( "Match", false, pitch );
 				break;
 		}

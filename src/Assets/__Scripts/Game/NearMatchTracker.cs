@@ -119,38 +119,38 @@ public class NearMatchTracker: LbManagedArray<TileTriplet>
 			
 			if( motion == Tile.MotionType.Horizontal )
 			{
-				testGrid = board.GetGridTileAtGPos( (int) mTriplet[ 0 ].mGPos.mCol - 1, (int) mTriplet[ 0 ].mGPos.mRow, false );
+				testGrid = board.GetGridTileAtGPos( mTriplet[ 0 ].mGPos.mCol - 1, mTriplet[ 0 ].mGPos.mRow, false );
 				if( IsGridTileValidDragTarget( testGrid ) )
 				{
-					SetDraggableTestPos( 0, (int) mTriplet[ 0 ].mGPos.mCol - 1, (int) mTriplet[ 0 ].mGPos.mRow - 1 );
-					SetDraggableTestPos( 1, (int) mTriplet[ 0 ].mGPos.mCol - 2, (int) mTriplet[ 0 ].mGPos.mRow     );
-					SetDraggableTestPos( 2, (int) mTriplet[ 0 ].mGPos.mCol - 1, (int) mTriplet[ 0 ].mGPos.mRow + 1 );
+					SetDraggableTestPos( 0, mTriplet[ 0 ].mGPos.mCol - 1, mTriplet[ 0 ].mGPos.mRow - 1 );
+					SetDraggableTestPos( 1, mTriplet[ 0 ].mGPos.mCol - 2, mTriplet[ 0 ].mGPos.mRow     );
+					SetDraggableTestPos( 2, mTriplet[ 0 ].mGPos.mCol - 1, mTriplet[ 0 ].mGPos.mRow + 1 );
 				}
 				
-				testGrid = board.GetGridTileAtGPos( (int) mTriplet[ 1 ].mGPos.mCol + 1, (int) mTriplet[ 1 ].mGPos.mRow, false );
+				testGrid = board.GetGridTileAtGPos( mTriplet[ 1 ].mGPos.mCol + 1, mTriplet[ 1 ].mGPos.mRow, false );
 				if( IsGridTileValidDragTarget( testGrid ) )
 				{
-					SetDraggableTestPos( 3, (int) mTriplet[ 1 ].mGPos.mCol + 1, (int) mTriplet[ 1 ].mGPos.mRow - 1 );
-					SetDraggableTestPos( 4, (int) mTriplet[ 1 ].mGPos.mCol + 2, (int) mTriplet[ 1 ].mGPos.mRow     );
-					SetDraggableTestPos( 5, (int) mTriplet[ 1 ].mGPos.mCol + 1, (int) mTriplet[ 1 ].mGPos.mRow + 1 );
+					SetDraggableTestPos( 3, mTriplet[ 1 ].mGPos.mCol + 1, mTriplet[ 1 ].mGPos.mRow - 1 );
+					SetDraggableTestPos( 4, mTriplet[ 1 ].mGPos.mCol + 2, mTriplet[ 1 ].mGPos.mRow     );
+					SetDraggableTestPos( 5, mTriplet[ 1 ].mGPos.mCol + 1, mTriplet[ 1 ].mGPos.mRow + 1 );
 				}
 			}
 			else if( motion == Tile.MotionType.Vertical )
 			{
-				testGrid = board.GetGridTileAtGPos( (int) mTriplet[ 0 ].mGPos.mCol, (int) mTriplet[ 0 ].mGPos.mRow - 1, false );
+				testGrid = board.GetGridTileAtGPos( mTriplet[ 0 ].mGPos.mCol, mTriplet[ 0 ].mGPos.mRow - 1, false );
 				if( IsGridTileValidDragTarget( testGrid ) )
 				{
-					SetDraggableTestPos( 0, (int) mTriplet[ 0 ].mGPos.mCol - 1, (int) mTriplet[ 0 ].mGPos.mRow - 1 );
-					SetDraggableTestPos( 1, (int) mTriplet[ 0 ].mGPos.mCol    , (int) mTriplet[ 0 ].mGPos.mRow - 2 );
-					SetDraggableTestPos( 2, (int) mTriplet[ 0 ].mGPos.mCol + 1, (int) mTriplet[ 0 ].mGPos.mRow - 1 );
+					SetDraggableTestPos( 0, mTriplet[ 0 ].mGPos.mCol - 1, mTriplet[ 0 ].mGPos.mRow - 1 );
+					SetDraggableTestPos( 1, mTriplet[ 0 ].mGPos.mCol    , mTriplet[ 0 ].mGPos.mRow - 2 );
+					SetDraggableTestPos( 2, mTriplet[ 0 ].mGPos.mCol + 1, mTriplet[ 0 ].mGPos.mRow - 1 );
 				}
 				
-				testGrid = board.GetGridTileAtGPos( (int) mTriplet[ 1 ].mGPos.mCol, (int) mTriplet[ 1 ].mGPos.mRow + 1, false );
+				testGrid = board.GetGridTileAtGPos( mTriplet[ 1 ].mGPos.mCol, mTriplet[ 1 ].mGPos.mRow + 1, false );
 				if( IsGridTileValidDragTarget( testGrid ) )
 				{
-					SetDraggableTestPos( 3, (int) mTriplet[ 1 ].mGPos.mCol - 1, (int) mTriplet[ 1 ].mGPos.mRow + 1 );
-					SetDraggableTestPos( 4, (int) mTriplet[ 1 ].mGPos.mCol    , (int) mTriplet[ 1 ].mGPos.mRow + 2 );
-					SetDraggableTestPos( 5, (int) mTriplet[ 1 ].mGPos.mCol + 1, (int) mTriplet[ 1 ].mGPos.mRow + 1 );
+					SetDraggableTestPos( 3, mTriplet[ 1 ].mGPos.mCol - 1, mTriplet[ 1 ].mGPos.mRow + 1 );
+					SetDraggableTestPos( 4, mTriplet[ 1 ].mGPos.mCol    , mTriplet[ 1 ].mGPos.mRow + 2 );
+					SetDraggableTestPos( 5, mTriplet[ 1 ].mGPos.mCol + 1, mTriplet[ 1 ].mGPos.mRow + 1 );
 				}
 			}
 		}
@@ -179,31 +179,31 @@ public class NearMatchTracker: LbManagedArray<TileTriplet>
 			
 			if( motion == Tile.MotionType.Horizontal )
 			{
-				mTriplet[ 1 ] = board.GetGameTileAtGPos( (int) mTriplet[ 0 ].mGPos.mCol + 2, (int) mTriplet[ 0 ].mGPos.mRow );
+				mTriplet[ 1 ] = board.GetGameTileAtGPos( mTriplet[ 0 ].mGPos.mCol + 2, mTriplet[ 0 ].mGPos.mRow );
 				if( !IsNearMatchEligible( mTriplet[ 1 ] ) ) 
 				{
 					return false;
 				}
 				
-				testGrid = board.GetGridTileAtGPos( (int) mTriplet[ 0 ].mGPos.mCol + 1, (int) mTriplet[ 0 ].mGPos.mRow, false );
+				testGrid = board.GetGridTileAtGPos( mTriplet[ 0 ].mGPos.mCol + 1, mTriplet[ 0 ].mGPos.mRow, false );
 				if( IsGridTileValidDragTarget( testGrid ) )
 				{
-					SetDraggableTestPos( 0, (int) mTriplet[ 0 ].mGPos.mCol + 1, (int) mTriplet[ 0 ].mGPos.mRow - 1 );
-					SetDraggableTestPos( 1, (int) mTriplet[ 0 ].mGPos.mCol + 1, (int) mTriplet[ 0 ].mGPos.mRow + 1 );
+					SetDraggableTestPos( 0, mTriplet[ 0 ].mGPos.mCol + 1, mTriplet[ 0 ].mGPos.mRow - 1 );
+					SetDraggableTestPos( 1, mTriplet[ 0 ].mGPos.mCol + 1, mTriplet[ 0 ].mGPos.mRow + 1 );
 				}
 			}
 			else if( motion == Tile.MotionType.Vertical )
 			{
-				mTriplet[ 1 ] = board.GetGameTileAtGPos( (int) mTriplet[ 0 ].mGPos.mCol, (int) mTriplet[ 0 ].mGPos.mRow + 2 );
+				mTriplet[ 1 ] = board.GetGameTileAtGPos( mTriplet[ 0 ].mGPos.mCol, mTriplet[ 0 ].mGPos.mRow + 2 );
 				if( !IsNearMatchEligible( mTriplet[ 1 ] ) ) 
 				{
 					return false;
 				}
-				testGrid = board.GetGridTileAtGPos( (int) mTriplet[ 0 ].mGPos.mCol, (int) mTriplet[ 0 ].mGPos.mRow + 1, false );
+				testGrid = board.GetGridTileAtGPos( mTriplet[ 0 ].mGPos.mCol, mTriplet[ 0 ].mGPos.mRow + 1, false );
 				if( IsGridTileValidDragTarget( testGrid ) )
 				{
-					SetDraggableTestPos( 0, (int) mTriplet[ 0 ].mGPos.mCol - 1, (int) mTriplet[ 0 ].mGPos.mRow + 1 );
-					SetDraggableTestPos( 1, (int) mTriplet[ 0 ].mGPos.mCol + 1, (int) mTriplet[ 0 ].mGPos.mRow + 1 );
+					SetDraggableTestPos( 0, mTriplet[ 0 ].mGPos.mCol - 1, mTriplet[ 0 ].mGPos.mRow + 1 );
+					SetDraggableTestPos( 1, mTriplet[ 0 ].mGPos.mCol + 1, mTriplet[ 0 ].mGPos.mRow + 1 );
 				}
 			}
 		}
@@ -247,13 +247,13 @@ public class NearMatchTracker: LbManagedArray<TileTriplet>
 		GameTile testTile2 = null;
 		if( motion == Tile.MotionType.Horizontal )
 		{
-			testTile1 = board.GetGameTileAtGPos( (int) queryTile.mGPos.mCol + 1, (int) queryTile.mGPos.mRow );
-			testTile2 = board.GetGameTileAtGPos( (int) queryTile.mGPos.mCol + 2, (int) queryTile.mGPos.mRow );
+			testTile1 = board.GetGameTileAtGPos( queryTile.mGPos.mCol + 1, queryTile.mGPos.mRow );
+			testTile2 = board.GetGameTileAtGPos( queryTile.mGPos.mCol + 2, queryTile.mGPos.mRow );
 		}
 		else if( motion == Tile.MotionType.Vertical )
 		{
-			testTile1 = board.GetGameTileAtGPos( (int) queryTile.mGPos.mCol    , (int) queryTile.mGPos.mRow + 1 );
-			testTile2 = board.GetGameTileAtGPos( (int) queryTile.mGPos.mCol    , (int) queryTile.mGPos.mRow + 2 );
+			testTile1 = board.GetGameTileAtGPos( queryTile.mGPos.mCol    , queryTile.mGPos.mRow + 1 );
+			testTile2 = board.GetGameTileAtGPos( queryTile.mGPos.mCol    , queryTile.mGPos.mRow + 2 );
 		}
 		if( (testTile1 != null)
 		&&  IsNearMatchEligible( testTile1 )
@@ -359,8 +359,8 @@ public class NearMatchTracker: LbManagedArray<TileTriplet>
 
 		Tile.MatchType filterMatchType = Tile.MatchType.UNCLASSIFIED;
 		Tile.MatchType testMatchType = Tile.MatchType.UNCLASSIFIED;
-		GridTileDesc findTileDesc = board.GetCurrentDescAtGPos( (int) gpos.mCol - 1, (int) gpos.mRow );
-		GridTileDesc findTileDesc2 = board.GetCurrentDescAtGPos( (int) gpos.mCol - 2, (int) gpos.mRow );
+		GridTileDesc findTileDesc = board.GetCurrentDescAtGPos( gpos.mCol - 1, gpos.mRow );
+		GridTileDesc findTileDesc2 = board.GetCurrentDescAtGPos( gpos.mCol - 2, gpos.mRow );
 		if( (findTileDesc != null) && (findTileDesc2 != null) )
 		{
 			filterMatchType = findTileDesc.GetMatchType( tileData, enemyData );
@@ -372,8 +372,8 @@ public class NearMatchTracker: LbManagedArray<TileTriplet>
 			}
 		}
 
-		findTileDesc = board.GetCurrentDescAtGPos( (int) gpos.mCol + 1, (int) gpos.mRow );
-		findTileDesc2 = board.GetCurrentDescAtGPos( (int) gpos.mCol + 2, (int) gpos.mRow );
+		findTileDesc = board.GetCurrentDescAtGPos( gpos.mCol + 1, gpos.mRow );
+		findTileDesc2 = board.GetCurrentDescAtGPos( gpos.mCol + 2, gpos.mRow );
 		if( (findTileDesc != null) && (findTileDesc2 != null) )
 		{
 			filterMatchType = findTileDesc.GetMatchType( tileData, enemyData );
@@ -385,8 +385,8 @@ public class NearMatchTracker: LbManagedArray<TileTriplet>
 			}
 		}
 
-		findTileDesc = board.GetCurrentDescAtGPos( (int) gpos.mCol - 1, (int) gpos.mRow );
-		findTileDesc2 = board.GetCurrentDescAtGPos( (int) gpos.mCol + 1, (int) gpos.mRow );
+		findTileDesc = board.GetCurrentDescAtGPos( gpos.mCol - 1, gpos.mRow );
+		findTileDesc2 = board.GetCurrentDescAtGPos( gpos.mCol + 1, gpos.mRow );
 		if( (findTileDesc != null) && (findTileDesc2 != null) )
 		{
 			filterMatchType = findTileDesc.GetMatchType( tileData, enemyData );
@@ -398,8 +398,8 @@ public class NearMatchTracker: LbManagedArray<TileTriplet>
 			}
 		}
 
-		findTileDesc = board.GetCurrentDescAtGPos( (int) gpos.mCol, (int) gpos.mRow - 1 );
-		findTileDesc2 = board.GetCurrentDescAtGPos( (int) gpos.mCol, (int) gpos.mRow - 2 );
+		findTileDesc = board.GetCurrentDescAtGPos( gpos.mCol, gpos.mRow - 1 );
+		findTileDesc2 = board.GetCurrentDescAtGPos( gpos.mCol, gpos.mRow - 2 );
 		if( (findTileDesc != null) && (findTileDesc2 != null) )
 		{
 			filterMatchType = findTileDesc.GetMatchType( tileData, enemyData );
@@ -411,8 +411,8 @@ public class NearMatchTracker: LbManagedArray<TileTriplet>
 			}
 		}
 		
-		findTileDesc = board.GetCurrentDescAtGPos( (int) gpos.mCol, (int) gpos.mRow + 1 );
-		findTileDesc2 = board.GetCurrentDescAtGPos( (int) gpos.mCol, (int) gpos.mRow + 2 );
+		findTileDesc = board.GetCurrentDescAtGPos( gpos.mCol, gpos.mRow + 1 );
+		findTileDesc2 = board.GetCurrentDescAtGPos( gpos.mCol, gpos.mRow + 2 );
 		if( (findTileDesc != null) && (findTileDesc2 != null) )
 		{
 			filterMatchType = findTileDesc.GetMatchType( tileData, enemyData );
@@ -424,8 +424,8 @@ public class NearMatchTracker: LbManagedArray<TileTriplet>
 			}
 		}
 
-		findTileDesc = board.GetCurrentDescAtGPos( (int) gpos.mCol, (int) gpos.mRow - 1 );
-		findTileDesc2 = board.GetCurrentDescAtGPos( (int) gpos.mCol, (int) gpos.mRow + 1 );
+		findTileDesc = board.GetCurrentDescAtGPos( gpos.mCol, gpos.mRow - 1 );
+		findTileDesc2 = board.GetCurrentDescAtGPos( gpos.mCol, gpos.mRow + 1 );
 		if( (findTileDesc != null) && (findTileDesc2 != null) )
 		{
 			filterMatchType = findTileDesc.GetMatchType( tileData, enemyData );
@@ -575,35 +575,35 @@ public class NearMatchTracker: LbManagedArray<TileTriplet>
 			return false;
 		}
 
-		GridTile temp			= board.GetGridTileAtGPos( (int) queryComboTile.mGPos.mCol + 1, (int) queryComboTile.mGPos.mRow   , false );
-		GridTile temp2			= board.GetGridTileAtGPos( (int) queryComboTile.mGPos.mCol - 1, (int) queryComboTile.mGPos.mRow	 , false );
-		GridTile temp3			= board.GetGridTileAtGPos( (int) queryComboTile.mGPos.mCol    , (int) queryComboTile.mGPos.mRow + 1, false );
-		GridTile temp4			= board.GetGridTileAtGPos( (int) queryComboTile.mGPos.mCol    , (int) queryComboTile.mGPos.mRow - 1, false );
+		GridTile rightGrid			= board.GetGridTileAtGPos( queryComboTile.mGPos.mCol + 1, queryComboTile.mGPos.mRow   , false );
+		GridTile leftGrid			= board.GetGridTileAtGPos( queryComboTile.mGPos.mCol - 1, queryComboTile.mGPos.mRow	 , false );
+		GridTile nextRowGrid			= board.GetGridTileAtGPos( queryComboTile.mGPos.mCol    , queryComboTile.mGPos.mRow + 1, false );
+		GridTile prevRowGrid			= board.GetGridTileAtGPos( queryComboTile.mGPos.mCol    , queryComboTile.mGPos.mRow - 1, false );
 		bool	requireGameTile = (queryComboTile.GetMinimumTileCountForMatchAward() > 0);
-		if( temp != null )
+		if( rightGrid != null )
 		{
-			if( IsGridTileValidDragTarget( temp, requireGameTile ) )
+			if( IsGridTileValidDragTarget( rightGrid, requireGameTile ) )
 			{
 				return true;
 			}
 		}
-		if( temp2 != null )
+		if( leftGrid != null )
 		{
-			if( IsGridTileValidDragTarget( temp2, requireGameTile ) )
+			if( IsGridTileValidDragTarget( leftGrid, requireGameTile ) )
 			{
 				return true;
 			}
 		}
-		if( temp3 != null )
+		if( nextRowGrid != null )
 		{
-			if( IsGridTileValidDragTarget( temp3, requireGameTile ) )
+			if( IsGridTileValidDragTarget( nextRowGrid, requireGameTile ) )
 			{
 				return true;
 			}
 		}
-		if( temp4 != null )
+		if( prevRowGrid != null )
 		{
-			if( IsGridTileValidDragTarget( temp4, requireGameTile ) )
+			if( IsGridTileValidDragTarget( prevRowGrid, requireGameTile ) )
 			{
 				return true;
 			}

@@ -240,7 +240,7 @@ public class EnemySet : GameCollection
                     {
                         float weightedPercentage = ( (float)MonoSingleton<LevelData>.Instance.maZombieTypeWeight[e] / (float)weightSum );
                         int intWeight = (int)( 100.0f * weightedPercentage );
-                        bagEnemyTypes.Add( (EnemySet.ID)e, (int)( intWeight ) );
+                        bagEnemyTypes.Add( (EnemySet.ID)e, intWeight );
                     }
                 }
             }

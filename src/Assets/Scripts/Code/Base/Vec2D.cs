@@ -24,17 +24,17 @@ public struct GridPos
 
 	public bool IsValid()
 	{
-		if (mCol != -1)
+		if (mCol != mcInvalidCol)
 		{
-			return mRow != -1;
+			return mRow != mcInvalidRow;
 		}
 		return false;
 	}
 
 	public void Invalidate()
 	{
-		mCol = -1;
-		mRow = -1;
+		mCol = mcInvalidCol;
+		mRow = mcInvalidRow;
 	}
 
 	public bool Equals(GridPos other)

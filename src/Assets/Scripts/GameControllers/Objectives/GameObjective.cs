@@ -189,10 +189,10 @@ public class GameObjective : MonoBehaviour, ILbEventListener
         GameTile tile = null;
 
         LbManagedArray<GridTile> boardSelected = GameControl.ZoneManager().mGridSelected;
-        int iSelectionLength = boardSelected.FirstItemIndex();
-        while (iSelectionLength > -1)
+        int iSelection = boardSelected.FirstItemIndex();
+        while (iSelection > -1)
         {
-            GridTile gridSelect = boardSelected[iSelectionLength];
+            GridTile gridSelect = boardSelected[iSelection];
             tile = gridSelect.GetOwnedTileBySlot(GridTile.OwnedSlot.Underlay);
             if (tile != null && tile.isInPlay)
             {
@@ -209,7 +209,7 @@ public class GameObjective : MonoBehaviour, ILbEventListener
                     remaining++;
                 }
             }
-            iSelectionLength = boardSelected.NextItemIndex(iSelectionLength);
+            iSelection = boardSelected.NextItemIndex(iSelection);
         }
         return remaining;
     }
@@ -385,7 +385,7 @@ public class GameObjective : MonoBehaviour, ILbEventListener
             mbAllowExit = EvaluateSuccessAllObjectives(false);
             if (!mbAllowExit)
             {
-                MonoSingleton<LbEventSys>.Instance.Broadcast(LbEventID.ZoneLockExit, (int)1);
+                MonoSingleton<LbEventSys>.Instance.Broadcast(LbEventID.ZoneLockExit, 1);
             }
         }
     }
@@ -940,7 +940,7 @@ public class GameObjective : MonoBehaviour, ILbEventListener
             if (!mbAllowExit)
             {
                 mbAllowExit = true;
-                MonoSingleton<LbEventSys>.Instance.Broadcast(LbEventID.ZoneLockExit, (int)0);
+                MonoSingleton<LbEventSys>.Instance.Broadcast(LbEventID.ZoneLockExit, 0);
             }
 
             if (!GameControl.ZoneManager().AllHerosEscaped())
@@ -1020,8 +1020,8 @@ public class GameObjective : MonoBehaviour, ILbEventListener
         {
             if (LevelInProgress)
             {
-                int iObjectiveEscapees = GameControl.ZoneManager().HeroDeaths();
-                if (iObjectiveEscapees > 0)
+                int iNumHeroDeaths = GameControl.ZoneManager().HeroDeaths();
+                if (iNumHeroDeaths > 0)
                 {
                     SetLossTextID("TXTID_LOSE_SURVIVOR");
                     return true;

@@ -22,24 +22,24 @@ public class ActorStateEnemyDeath : ActorStateDeath
         if ((actor != null) && (actor.pathGridNodeCurrent != null))
         {
             BoardManager bm = MonoSingleton<GameControl>.Instance.mGameBoard;
-            GridTile me = actor.pathGridNodeCurrent;
-            int newCol = me.mGPos.mCol;
-            int newRow = me.mGPos.mRow;
+            GridTile actorTile = actor.pathGridNodeCurrent;
+            int col = actorTile.mGPos.mCol;
+            int row = actorTile.mGPos.mRow;
 
             // Halt jumping actors
-            HaltNeighbor(newCol - 1, newRow);
-            HaltNeighbor(newCol + 1, newRow);
-            HaltNeighbor(newCol, newRow - 1);
-            HaltNeighbor(newCol, newRow + 1);
+            HaltNeighbor(col - 1, row);
+            HaltNeighbor(col + 1, row);
+            HaltNeighbor(col, row - 1);
+            HaltNeighbor(col, row + 1);
 
             // Bomb time?
             if (actor.IsEnemyBehavior(ActorEnemy.EnemyBehavior.Boomer) == true)
             {
-                bm.TriggerMatchAtGPos(me, me.mGPos, Game.MatchAward.EnemyBlast3x3, Tile.MotionType.Unspecified, 0);
+                bm.TriggerMatchAtGPos(actorTile, actorTile.mGPos, Game.MatchAward.EnemyBlast3x3, Tile.MotionType.Unspecified, 0);
             }
             else if (actor.IsEnemyBehavior(ActorEnemy.EnemyBehavior.Popper) == true)
             {
-                bm.TriggerMatchAtGPos(me, me.mGPos, Game.MatchAward.EnemyCross1x1, Tile.MotionType.Unspecified, 0);
+                bm.TriggerMatchAtGPos(actorTile, actorTile.mGPos, Game.MatchAward.EnemyCross1x1, Tile.MotionType.Unspecified, 0);
             }
 
             // Got loot?
@@ -64,16 +64,16 @@ public class ActorStateEnemyDeath : ActorStateDeath
     //---------------------------------------------------------------
     private void HaltNeighbor(int col, int row)
     {
-        GridTile g = GameControl.Board().GetGridTileAtGPos(col, row);
-        if (g != null)
+        GridTile gtile = GameControl.Board().GetGridTileAtGPos(col, row);
+        if (gtile != null)
         {
-            Actor a = g.assignedActor;
-            if ((a != null) && (a.type == Actor.Type.Enemy))
+            Actor neighbor = gtile.assignedActor;
+            if ((neighbor != null) && (neighbor.type == Actor.Type.Enemy))
             {
-                GridTile peek = a.PeekAtNextGridTilePathNode();
+                GridTile peek = neighbor.PeekAtNextGridTilePathNode();
                 if ((peek != null) && (peek == GetActor().pathGridNodeCurrent))
                 {
-                    a.ResetActionPoints();
+                    neighbor.ResetActionPoints();
                 }
             }
         }

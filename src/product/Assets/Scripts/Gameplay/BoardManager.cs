@@ -57,8 +57,7 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 	{
 		get
 		{
-			List<ProjectileTile> list = mPoolProjectiles.ToList;
-			foreach( ProjectileTile tile in list )
+			foreach( ProjectileTile tile in mPoolProjectiles.ToList )
 			{
 				// if any are active, return true
 				if(( tile != null ) && ( tile.gameObject.activeInHierarchy ))
@@ -166,7 +165,7 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 	//
 	public void AddEffectsHandler<T>() where T : BoardEffectsHandler
 	{
-		this.mBoardEffectsHandler = (BoardEffectsHandler)base.gameObject.AddComponent<T>();
+		this.mBoardEffectsHandler = base.gameObject.AddComponent<T>();
 	}
 
 
@@ -1223,9 +1222,9 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 	//
 	protected void AddVFXToMatchableTilesAboveBelow( GridPos gposEpicenter, ParticleSystem vfxPrefab, int above, int below, Tile.MotionType motion = Tile.MotionType.Unspecified )
 	{
-		for( int horz = above; horz <= below; ++horz )
+		for( int vert = above; vert <= below; ++vert )
 		{
-			Tile tile = GetMatchableTileAtGPos( gposEpicenter.mCol, ( gposEpicenter.mRow + horz ));
+			Tile tile = GetMatchableTileAtGPos( gposEpicenter.mCol, ( gposEpicenter.mRow + vert ));
 			if( tile != null )
 			{
 				GameControl.GameVFX().AttachVFX( tile, vfxPrefab, motion );
@@ -1884,8 +1883,7 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 	//
 	public void ClearSelectedPathHighlight()
 	{
-		BoardZone zoneSelected = mBoardZones.SelectedZone;
-		zoneSelected.ChangeGridTilesToDefault();
+		mBoardZones.SelectedZone.ChangeGridTilesToDefault();
 	}
 
 
@@ -2085,32 +2083,28 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 
 		if( this.mPoolGameTiles != null )
 		{
-			List<GameTile> list = this.mPoolGameTiles.ToList;
-			foreach( GameTile tile in list )
+			foreach( GameTile tile in this.mPoolGameTiles.ToList )
 			{
 				this.ReleasePooledGameTile( tile );
 			}
 		}
 		if( this.mPoolProps != null )
 		{
-			List<PropTile> list = this.mPoolProps.ToList;
-			foreach( PropTile prop in list )
+			foreach( PropTile prop in this.mPoolProps.ToList )
 			{
 				this.ReleasePooledPropTile( prop );
 			}
 		}
 		if( this.mPoolDropTiles != null )
 		{
-			List<DropTile> list = this.mPoolDropTiles.ToList;
-			foreach( DropTile drop in list )
+			foreach( DropTile drop in this.mPoolDropTiles.ToList )
 			{
 				this.ReleasePooledDropTile( drop );
 			}
 		}
 		if( this.mPoolProjectiles != null )
 		{
-			List<ProjectileTile> list = this.mPoolProjectiles.ToList;
-			foreach( ProjectileTile projectile in list )
+			foreach( ProjectileTile projectile in this.mPoolProjectiles.ToList )
 			{
 				this.ReleasePooledProjectile( projectile );
 			}
@@ -2206,15 +2200,15 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 	//
 	public TileSet.ID GetRandomSpecialTileSetID()
 	{
-		int val = UnityEngine.Random.Range( 0, 100);
+		int roll = UnityEngine.Random.Range( 0, 100);
 
 		int test = MonoSingleton<LevelData>.Instance.mSpecialChanceScore;
-		if( ( MonoSingleton<LevelData>.Instance.mSpecialChanceScore > 0 ) && LbUtil.INRANGE( val, 0, test ))
+		if( ( MonoSingleton<LevelData>.Instance.mSpecialChanceScore > 0 ) && LbUtil.INRANGE( roll, 0, test ))
 			return( this.mBagSpecialTileScore.NextItem());
 
 		int below = test;
 		test = test + MonoSingleton<LevelData>.Instance.mSpecialChanceTool;
-		if( ( MonoSingleton<LevelData>.Instance.mSpecialChanceTool > 0 ) && LbUtil.INRANGE( val, below, test ))
+		if( ( MonoSingleton<LevelData>.Instance.mSpecialChanceTool > 0 ) && LbUtil.INRANGE( roll, below, test ))
 			return( this.mBagSpecialTileTool.NextItem());
 
 		return( TileSet.ID.INVALID );
@@ -2232,8 +2226,8 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 				int total = CountGameTiles( Tile.Type.CollectedKey );
 				int chance = 100 - (int)((float)total / (float)MonoSingleton<LevelData>.Instance.mKeyTileCollection * 100f );
 				chance = (chance == 100) ? chance : chance / 4;	// cheap limiter
-				int val = UnityEngine.Random.Range( 0, 100);
-				if( LbUtil.INRANGE( val, 0, chance ))
+				int roll = UnityEngine.Random.Range( 0, 100);
+				if( LbUtil.INRANGE( roll, 0, chance ))
 					return( this.mBagCollectTileStatue.NextItem());
 			}
 
@@ -2243,8 +2237,8 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 				int total = CountGameTiles( Tile.Type.CollectedProjectile );
 				int chance = 100 - (int)((float)total / (float)MonoSingleton<LevelData>.Instance.mProjectileCollection * 100f );
 				chance = (chance == 100) ? chance : chance / 4;	// cheap limiter
-				int val = UnityEngine.Random.Range( 0, 100);
-				if( LbUtil.INRANGE( val, 0, chance ))
+				int roll = UnityEngine.Random.Range( 0, 100);
+				if( LbUtil.INRANGE( roll, 0, chance ))
 					return( this.mBagCollectTileProjectile.NextItem());
 			}
 		}
@@ -2650,15 +2644,15 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 		// don't return an emergency backup, this can be empty and nothing happens
 		if( mTileSet != null )
 		{
-			int val = UnityEngine.Random.Range( 0, 100);
+			int roll = UnityEngine.Random.Range( 0, 100);
 
 			int test = MonoSingleton<LevelData>.Instance.mSpecialChanceScore;
-			if( ( MonoSingleton<LevelData>.Instance.mSpecialChanceScore > 0 ) && LbUtil.INRANGE( val, 0, test ) )
+			if( ( MonoSingleton<LevelData>.Instance.mSpecialChanceScore > 0 ) && LbUtil.INRANGE( roll, 0, test ) )
 				return( mTileSet.ChangeTileToType( gameTile, this.mBagSpecialTileScore.NextItem(), true ));
 
 			int below = test;
 			test = test + MonoSingleton<LevelData>.Instance.mSpecialChanceTool;
-			if( ( MonoSingleton<LevelData>.Instance.mSpecialChanceTool > 0 ) && LbUtil.INRANGE( val, below, test ) )
+			if( ( MonoSingleton<LevelData>.Instance.mSpecialChanceTool > 0 ) && LbUtil.INRANGE( roll, below, test ) )
 				return( mTileSet.ChangeTileToType( gameTile, this.mBagSpecialTileTool.NextItem(), true ));
 		}
 
@@ -2678,8 +2672,8 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 					int total = CountGameTiles( Tile.Type.CollectedKey );
 					int chance = 100 - (int)((float)total / (float)MonoSingleton<LevelData>.Instance.mKeyTileCollection * 100f );
 					chance = (chance == 100) ? chance : chance / 4;	// cheap limiter
-					int val = UnityEngine.Random.Range( 0, 100);
-					if( LbUtil.INRANGE( val, 0, chance ))
+					int roll = UnityEngine.Random.Range( 0, 100);
+					if( LbUtil.INRANGE( roll, 0, chance ))
 						return( mTileSet.ChangeTileToType( gameTile, this.mBagCollectTileStatue.NextItem(), true ));
 				}
 
@@ -2689,8 +2683,8 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 					int total = CountGameTiles( Tile.Type.CollectedProjectile );
 					int chance = 100 - (int)((float)total / (float)MonoSingleton<LevelData>.Instance.mProjectileCollection * 100f );
 					chance = (chance == 100) ? chance : chance / 4;	// cheap limiter
-					int val = UnityEngine.Random.Range( 0, 100);
-					if( LbUtil.INRANGE( val, 0, chance ))
+					int roll = UnityEngine.Random.Range( 0, 100);
+					if( LbUtil.INRANGE( roll, 0, chance ))
 						return( mTileSet.ChangeTileToType( gameTile, this.mBagCollectTileProjectile.NextItem(), true ));
 				}
 			}
@@ -3000,7 +2994,7 @@ public class BoardManager : MonoBehaviour, ILbEventListener
 	{
 		if( this.stateMachineTemplate != null )
 		{
-			this.mStateMachine = (LbStateMachine)UnityEngine.Object.Instantiate( this.stateMachineTemplate );
+			this.mStateMachine = UnityEngine.Object.Instantiate( this.stateMachineTemplate );
 			if( this.mStateMachine != null )
 			{
 				this.mStateMachine.transform.parent = base.transform;

@@ -229,7 +229,7 @@ public class HeroAbilityMove : HeroAbility
 	
 	#region Methods
 	protected override void SpawnToolOverlayTiles( Tile.Type typeIcon ) {
-		if ( MonoSingleton<LevelData>.Instance.mPlayMode == default( Game.Flow ) ) {
+		if ( MonoSingleton<LevelData>.Instance.mPlayMode == Game.Flow.TurnBased ) {
 			base.SpawnToolOverlayTiles( typeIcon );
 		} else {
 			Actor player = GetLinkedActor( );

@@ -150,8 +150,7 @@ public class LbManagedArray<T> : IEnumerable<T>
 		}
 
 		// Full: make room and take the first new slot.
-		int length = mList.Length;
-		Reserve(Math.Max(length * 2, mcDefaultCapacity));
+		Reserve(Math.Max(mList.Length * 2, mcDefaultCapacity));
 		return AddItem(item);
 	}
 

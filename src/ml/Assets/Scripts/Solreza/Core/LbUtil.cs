@@ -54,7 +54,7 @@ public static class LbUtil
 		if (prefab == null)
 			return null;
 
-		GameObject child = (GameObject)Object.Instantiate(prefab);
+		GameObject child = Object.Instantiate(prefab);
 		if (parent != null)
 		{
 			Transform xform = child.transform;

@@ -862,7 +862,7 @@ public class BoardZone : MonoBehaviour, ILbEventListener
 	{
 		if ( IsRuleSet(Rules.UsesDropTilePayloadSpawning) )
 		{
-			return( (CanSpawnDropTilePayloadAtGPos( gpos.mCol, gpos.mRow + 1 ) != null) );
+			return( CanSpawnDropTilePayloadAtGPos( gpos.mCol, gpos.mRow + 1 ) != null );
 		}
 
 		GridTile gridNode = GameControl.Board().GetLowestPlayableGridTile( gpos.mCol );

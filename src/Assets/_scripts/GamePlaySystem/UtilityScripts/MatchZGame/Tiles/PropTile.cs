@@ -10,7 +10,7 @@ public class PropTile : GameTile
 
         if (!RespawnTileIDIsValid())
         {
-            Tile.Type slateType = (Tile.Type)(mTileType + mTileTypeChangeAmount);
+            Tile.Type slateType = mTileType + mTileTypeChangeAmount;
 
             if (IsSlatePropTile())
             {
@@ -82,7 +82,7 @@ public class PropTile : GameTile
     {
         if (IsMatched())
         {
-            Tile.Type slateType = (Tile.Type)(mTileType + mTileTypeChangeAmount);
+            Tile.Type slateType = mTileType + mTileTypeChangeAmount;
 
             if (IsSlatePropTile())
             {

@@ -94,10 +94,10 @@ public class BoardZoneFallingTreasure : BoardZone
 
 	public override PropTile DropLootAtGPos( GridPos gpos, TileSet.ID desiredTileSetID=TileSet.ID.INVALID )
 	{
-		TileSet.ID treaTileSetID = TileSet.ID.INVALID;
-		LevelData.Instance.GetTileSet().FindTileSetID( Tile.Type.PwrUpTreasureTile, Tile.MatchType.UNCLASSIFIED, out treaTileSetID );
+		TileSet.ID treasureTileSetID = TileSet.ID.INVALID;
+		LevelData.Instance.GetTileSet().FindTileSetID( Tile.Type.PwrUpTreasureTile, Tile.MatchType.UNCLASSIFIED, out treasureTileSetID );
 
-		PropTile propTile = base.DropLootAtGPos (gpos, treaTileSetID);
+		PropTile propTile = base.DropLootAtGPos (gpos, treasureTileSetID);
 
 		if ( propTile != null  &&  propTile.mParentGridTile != null )
 		{

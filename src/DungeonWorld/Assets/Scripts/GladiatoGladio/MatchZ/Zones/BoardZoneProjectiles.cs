@@ -76,16 +76,16 @@ public class BoardZoneProjectiles : BoardZone
 					int	proSetsCollected = GameControl.Board().mMatchTracker.matchCountCollectedProjectile;
 					if ( proSetsCollected > 0 )
 					{
-						Game.MatchAward	mAward = Game.MatchAward.BlastAll1x1;
+						Game.MatchAward	award = Game.MatchAward.BlastAll1x1;
 						if ( proSetsCollected == 2 )
-							mAward = Game.MatchAward.BlastAll3x3;
+							award = Game.MatchAward.BlastAll3x3;
 
 						Actor	heroActor = mHeroList.FirstItem();
 						if ( heroActor != null )
 						{
 							if ( SetActorTarget( heroActor, Actor.Type.Enemy ) )
 							{
-								FireProjectile (heroActor, eTile.mGameTile.mTileSetID, mAward);
+								FireProjectile (heroActor, eTile.mGameTile.mTileSetID, award);
 							}
 						}
 					}

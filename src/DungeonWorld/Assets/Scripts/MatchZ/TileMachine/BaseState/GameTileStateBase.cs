@@ -8,7 +8,7 @@ public class GameTileStateBase : TileStateBase
 	{
 		if ( parentGameTile == null )
 		{
-			parentGameTile = LbUtil.GetComponentInParents<GameTile>( mParentMachine.gameObject ) as GameTile;
+			parentGameTile = LbUtil.GetComponentInParents<GameTile>( mParentMachine.gameObject );
 		}
 		return parentGameTile;
 	}

@@ -8,7 +8,7 @@ public class GridTileStateBase : TileStateBase
 	{
 		if ( parentGridTile == null )
 		{
-			parentGridTile = LbUtil.GetComponentInParents<GridTile>( mParentMachine.gameObject ) as GridTile;
+			parentGridTile = LbUtil.GetComponentInParents<GridTile>( mParentMachine.gameObject );
 		}
 		return parentGridTile;
 	}

@@ -15,8 +15,8 @@ public class TileStateBase : LbState
 		BoardManager board = GameControl.Board();
 		if ( tile != null  &&  tile.mMatchEpicenter.IsValid() )
 		{
-			int		itemCount = tile.mGPos.ManhattanDistance( tile.mMatchEpicenter );
-			float	scale = Mathf.Clamp( itemCount/16.0f, 0.0f, 1.0f );
+			int		epicenterDistance = tile.mGPos.ManhattanDistance( tile.mMatchEpicenter );
+			float	scale = Mathf.Clamp( epicenterDistance/16.0f, 0.0f, 1.0f );
 			matchDelay += (scale * board.TileMatchMaxDelay);
 		}
 		return matchDelay;

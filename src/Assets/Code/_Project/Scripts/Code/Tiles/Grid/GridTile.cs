@@ -173,7 +173,7 @@ public class GridTile : Tile
 		{
 			return mDescInitial.mStartsWith == StarterType.SpecificProp;
 		}
-		return maOwnedTile[1] != null;
+		return maOwnedTile[(int)OwnedSlot.PropStatic] != null;
 	}
 
 	public override bool IsHoldingPowerup()
@@ -182,7 +182,7 @@ public class GridTile : Tile
 		{
 			return mDescInitial.mStartsWith == StarterType.SpecificPowerup;
 		}
-		return maOwnedTile[2] != null;
+		return maOwnedTile[(int)OwnedSlot.PowerupDropped] != null;
 	}
 
 	public override bool HasBuriedObject()
@@ -368,35 +368,35 @@ public class GridTile : Tile
 		GameTile ownedTile = null;
 		
 		// tile - this might be a prop
-		ownedTile = maOwnedTile[0];
+		ownedTile = maOwnedTile[(int)OwnedSlot.GameTile];
 		if( ownedTile != null )
 		{
 			UpdateCurrentDescWithTileID( OwnedSlot.GameTile, ownedTile.mTileSetID, ownedTile.mTileType );
 		}
 		
 		// auto static prop
-		ownedTile = maOwnedTile[1];
+		ownedTile = maOwnedTile[(int)OwnedSlot.PropStatic];
 		if( ownedTile != null )
 		{
 			UpdateCurrentDescWithTileID( OwnedSlot.PropStatic, ownedTile.mTileSetID, ownedTile.mTileType );
 		}
 		
 		// powerup
-		ownedTile = maOwnedTile[2];
+		ownedTile = maOwnedTile[(int)OwnedSlot.PowerupDropped];
 		if( ownedTile != null )
 		{
 			UpdateCurrentDescWithTileID( OwnedSlot.PowerupDropped, ownedTile.mTileSetID, ownedTile.mTileType );
 		}
 		
 		// underlay
-		ownedTile = maOwnedTile[3];
+		ownedTile = maOwnedTile[(int)OwnedSlot.Underlay];
 		if( ownedTile != null )
 		{
 			UpdateCurrentDescWithTileID( OwnedSlot.Underlay, ownedTile.mTileSetID, ownedTile.mTileType );
 		}
 		
 		// overlay
-		ownedTile = maOwnedTile[4];
+		ownedTile = maOwnedTile[(int)OwnedSlot.Overlay];
 		if( ownedTile != null )
 		{
 			UpdateCurrentDescWithTileID( OwnedSlot.Overlay, ownedTile.mTileSetID, ownedTile.mTileType );
@@ -571,7 +571,7 @@ public class GridTile : Tile
 			default: return; // nothing to do
 		}
 
-		GameTile tile = maOwnedTile[0];
+		GameTile tile = maOwnedTile[(int)OwnedSlot.GameTile];
 		if( tile == null ) // if empty, just spawn the singular game tile
 		{
 			SpawnOwnedTileBySlot( OwnedSlot.GameTile );
@@ -934,7 +934,7 @@ public class GridTile : Tile
 		{
 			return false;
 		}
-		return maOwnedTile[ 0 ] == null;
+		return maOwnedTile[(int)OwnedSlot.GameTile] == null;
 	}
 	
 	public bool IsWalkableGridTile() 
@@ -949,7 +949,7 @@ public class GridTile : Tile
 			return false;
 		}
 		
-		if( maOwnedTile[ 0 ] != null )
+		if( maOwnedTile[(int)OwnedSlot.GameTile] != null )
 		{
 			return false; // occupied by game tile
 		}
@@ -1119,11 +1119,11 @@ public class GridTile : Tile
 		GameTile tile = null;
 		for( int slot=0; slot<(int)OwnedSlot.COUNT; ++slot )
 		{
-			OwnedSlot iter = (OwnedSlot)slot;
-			tile = GetOwnedTileBySlot( iter );
+			OwnedSlot ownedSlot = (OwnedSlot)slot;
+			tile = GetOwnedTileBySlot( ownedSlot );
 			if( tile != null )
 			{
-				DisownTile( iter );
+				DisownTile( ownedSlot );
 				GameControl.Board().ReleasePooledGameTile( tile );
 			}
 		}
@@ -1212,10 +1212,10 @@ public class GridTile : Tile
 	{
 		if( IsNodeHibernated() == false )
 		{
-			GameTile iter = GetOwnedTileBySlot( OwnedSlot.Overlay );
-			if( iter != null )
+			GameTile overlayTile = GetOwnedTileBySlot( OwnedSlot.Overlay );
+			if( overlayTile != null )
 			{
-				iter.AutoDespawn( Tile.MotionType.Unspecified );
+				overlayTile.AutoDespawn( Tile.MotionType.Unspecified );
 			}
 		}
 		else

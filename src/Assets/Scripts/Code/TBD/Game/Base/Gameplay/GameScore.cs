@@ -63,13 +63,13 @@ public class GameScore : MonoBehaviour, ILbEventListener
 		if (matchTracker != null && matchTracker.HaveMatches())
 		{
 			matchTracker.TallyScoreRelatedSpecialTiles();
-			int num = 0;
-			int num2 = 0;
+			int score = 0;
+			int extraMatchedTiles = 0;
 			Game.MatchAward matchResults = matchTracker.GetMatchResults();
 			if (matchTracker.matchCountForScore >= 3)
 			{
-				num2 = Mathf.Max(matchTracker.matchCountForScore - 3, 0);
-				num = mScoreMultiplier * (baseScoreTileMatching + num2 * baseScoreTileMatching);
+				extraMatchedTiles = Mathf.Max(matchTracker.matchCountForScore - 3, 0);
+				score = mScoreMultiplier * (baseScoreTileMatching + extraMatchedTiles * baseScoreTileMatching);
 			}
 			if (matchTracker.matchCountSlates > 0)
 			{
@@ -80,7 +80,7 @@ public class GameScore : MonoBehaviour, ILbEventListener
 				mLastSlateClearTime = Time.time;
 				for (int i = 0; i < matchTracker.matchCountSlates; i++)
 				{
-					num += mScoreMultiplier * Mathf.RoundToInt((float)baseScoreSlateMatching * (float)((mSlateRecentHitCount != 0) ? (1.0 + (double)((float)mSlateRecentHitCount * 0.5f)) : 1.0));
+					score += mScoreMultiplier * Mathf.RoundToInt((float)baseScoreSlateMatching * (float)((mSlateRecentHitCount != 0) ? (1.0 + (double)((float)mSlateRecentHitCount * 0.5f)) : 1.0));
 					mSlateRecentHitCount++;
 				}
 			}
@@ -93,19 +93,19 @@ public class GameScore : MonoBehaviour, ILbEventListener
 				mLastBarricadeClearTime = Time.time;
 				for (int j = 0; j < matchTracker.matchCountBarricade; j++)
 				{
-					num += Mathf.RoundToInt((float)baseScoreBarrierMatching * (float)mScoreMultiplier * (float)((mBarricadeRecentHitCount != 0) ? (1.0 + (double)((float)mBarricadeRecentHitCount * 0.5f)) : 1.0));
+					score += Mathf.RoundToInt((float)baseScoreBarrierMatching * (float)mScoreMultiplier * (float)((mBarricadeRecentHitCount != 0) ? (1.0 + (double)((float)mBarricadeRecentHitCount * 0.5f)) : 1.0));
 					mBarricadeRecentHitCount++;
 				}
 			}
 			if (matchTracker.matchCountCollected > 0)
 			{
-				num += matchTracker.matchCountCollected * baseScoreStatueMatching * mScoreMultiplier;
+				score += matchTracker.matchCountCollected * baseScoreStatueMatching * mScoreMultiplier;
 			}
 			if (GameControl.GameVFX().IsEffectExplosive(matchTracker.matchAwardForced))
 			{
-				num += baseScoreTNT;
+				score += baseScoreTNT;
 			}
-			return num;
+			return score;
 		}
 		return 0;
 	}
@@ -115,7 +115,7 @@ public class GameScore : MonoBehaviour, ILbEventListener
 		int result = 0;
 		if (enemy != null)
 		{
-			result = Mathf.RoundToInt((float)enemy.mScoreMultiplier * (float)baseScoreEnemyMatching * (float)mScoreMultiplier);
+			result = Mathf.RoundToInt(enemy.mScoreMultiplier * (float)baseScoreEnemyMatching * (float)mScoreMultiplier);
 		}
 		return result;
 	}
@@ -149,28 +149,28 @@ public class GameScore : MonoBehaviour, ILbEventListener
 				{
 					IncMultiplier();
 				}
-				Color white = Color.white;
+				Color blastColor = Color.white;
 				switch (eventTile.mGameTile.GetMatchType())
 				{
 				case Tile.MatchType.Matches_A:
-					white = new Color32(246, 27, 44, byte.MaxValue);
+					blastColor = new Color32(246, 27, 44, byte.MaxValue);
 					break;
 				case Tile.MatchType.Matches_B:
-					white = new Color32(72, 202, byte.MaxValue, byte.MaxValue);
+					blastColor = new Color32(72, 202, byte.MaxValue, byte.MaxValue);
 					break;
 				case Tile.MatchType.Matches_C:
-					white = new Color32(175, 240, 53, byte.MaxValue);
+					blastColor = new Color32(175, 240, 53, byte.MaxValue);
 					break;
 				case Tile.MatchType.Matches_E:
-					white = new Color32(218, 124, 253, byte.MaxValue);
+					blastColor = new Color32(218, 124, 253, byte.MaxValue);
 					break;
 				case Tile.MatchType.Matches_F:
-					white = new Color32(byte.MaxValue, byte.MaxValue, 131, byte.MaxValue);
+					blastColor = new Color32(byte.MaxValue, byte.MaxValue, 131, byte.MaxValue);
 					break;
 				}
 				if (scoreForMatch > 0)
 				{
-					mTextBlaster.TextBlast(UIUtil.ToFormattedString(scoreForMatch), eventTile.GetEventPosition(), 25f, white, 1f);
+					mTextBlaster.TextBlast(UIUtil.ToFormattedString(scoreForMatch), eventTile.GetEventPosition(), 25f, blastColor, 1f);
 					MonoSingleton<LbEventSys>.Instance.Broadcast(LbEventID.ScoreChanged, new LbEventData(mScoreCurrent));
 				}
 			}
@@ -182,23 +182,23 @@ public class GameScore : MonoBehaviour, ILbEventListener
 			if (eventPowerup != null && eventPowerup.IsPowerupTypePoints())
 			{
 				mScoreCurrent += eventPowerup.GetAmount();
-				Color white2;
+				Color blastColor;
 				float size;
 				Vector3 offset;
 				switch (eventPowerup.PowerupType())
 				{
 				default:
-					white2 = Color.yellow;
+					blastColor = Color.yellow;
 					size = 40f;
 					offset = new Vector3(0f, 50f);
 					break;
 				case Tile.Type.PwrUpTntParty:
-					white2 = Color.white;
+					blastColor = Color.white;
 					size = 25f;
 					offset = new Vector3(0f, 25f);
 					break;
 				}
-				mTextBlaster.TextBlast(UIUtil.ToFormattedString(eventPowerup.GetAmount()), eventPowerup.GetPos() + offset, size, white2, 1.5f);
+				mTextBlaster.TextBlast(UIUtil.ToFormattedString(eventPowerup.GetAmount()), eventPowerup.GetPos() + offset, size, blastColor, 1.5f);
 				MonoSingleton<LbEventSys>.Instance.Broadcast(LbEventID.ScoreChanged, new LbEventData(mScoreCurrent));
 				return true;
 			}
@@ -217,14 +217,14 @@ public class GameScore : MonoBehaviour, ILbEventListener
 
 	private void Start()
 	{
-		LbEventSys instance = MonoSingleton<LbEventSys>.Instance;
-		instance.AddListener(this, LbEventID.CtrlGotoInitPlay);
-		instance.AddListener(this, LbEventID.CtrlStartPlay);
-		instance.AddListener(this, LbEventID.CtrlRestartPlay);
-		instance.AddListener(this, LbEventID.PlayerAwardMatch);
-		instance.AddListener(this, LbEventID.PlayerAwardPowerup);
-		instance.AddListener(this, LbEventID.PlayerCompletedPrimaryGoals);
-		instance.AddListener(this, LbEventID.ActorDeath);
+		LbEventSys eventSys = MonoSingleton<LbEventSys>.Instance;
+		eventSys.AddListener(this, LbEventID.CtrlGotoInitPlay);
+		eventSys.AddListener(this, LbEventID.CtrlStartPlay);
+		eventSys.AddListener(this, LbEventID.CtrlRestartPlay);
+		eventSys.AddListener(this, LbEventID.PlayerAwardMatch);
+		eventSys.AddListener(this, LbEventID.PlayerAwardPowerup);
+		eventSys.AddListener(this, LbEventID.PlayerCompletedPrimaryGoals);
+		eventSys.AddListener(this, LbEventID.ActorDeath);
 		mScorePerTile = baseScoreTileMatching / 3;
 	}
 

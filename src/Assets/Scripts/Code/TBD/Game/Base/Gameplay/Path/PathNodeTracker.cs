@@ -118,19 +118,19 @@ public class PathNodeTracker<T> : LbManagedArray<T> where T : PathNode, new()
 	{
 		if (mCount > 0)
 		{
-			T val = mList[mNextIndex];
-			int num = 0;
-			while (num < mCount && (val == null || !val.IsNodeOn() || val.IsNodeHibernated()))
+			T node = mList[mNextIndex];
+			int nodesChecked = 0;
+			while (nodesChecked < mCount && (node == null || !node.IsNodeOn() || node.IsNodeHibernated()))
 			{
 				mNextIndex = ++mNextIndex % mCount;
-				val = mList[mNextIndex];
-				num++;
+				node = mList[mNextIndex];
+				nodesChecked++;
 			}
-			if (num >= mCount)
+			if (nodesChecked >= mCount)
 			{
 				return null;
 			}
-			return val;
+			return node;
 		}
 		return null;
 	}
@@ -139,20 +139,20 @@ public class PathNodeTracker<T> : LbManagedArray<T> where T : PathNode, new()
 	{
 		if (mCount > 0)
 		{
-			T val = mList[mNextIndex];
+			T node = mList[mNextIndex];
 			mNextIndex = ++mNextIndex % mCount;
-			int num = 0;
-			while (num < mCount && (val == null || !val.IsNodeOn() || val.IsNodeHibernated()))
+			int nodesChecked = 0;
+			while (nodesChecked < mCount && (node == null || !node.IsNodeOn() || node.IsNodeHibernated()))
 			{
-				val = mList[mNextIndex];
+				node = mList[mNextIndex];
 				mNextIndex = ++mNextIndex % mCount;
-				num++;
+				nodesChecked++;
 			}
-			if (num >= mCount)
+			if (nodesChecked >= mCount)
 			{
 				return null;
 			}
-			return val;
+			return node;
 		}
 		return null;
 	}
@@ -167,10 +167,10 @@ public class PathNodeTracker<T> : LbManagedArray<T> where T : PathNode, new()
 				{
 					for (int j = 1; j <= mList.Length; j++)
 					{
-						int num = (i + j) % mList.Length;
-						if (mList[num] != null)
+						int candidateIndex = (i + j) % mList.Length;
+						if (mList[candidateIndex] != null)
 						{
-							return mList[num];
+							return mList[candidateIndex];
 						}
 					}
 					return null;
@@ -182,12 +182,11 @@ public class PathNodeTracker<T> : LbManagedArray<T> where T : PathNode, new()
 
 	public PathNode FindActiveNode(PathNode node)
 	{
-		T[] array = mList;
-		foreach (T val in array)
+		foreach (T trackedNode in mList)
 		{
-			if (val != null && val.IsNodeOn() && val == node)
+			if (trackedNode != null && trackedNode.IsNodeOn() && trackedNode == node)
 			{
-				return val;
+				return trackedNode;
 			}
 		}
 		return null;
@@ -197,11 +196,11 @@ public class PathNodeTracker<T> : LbManagedArray<T> where T : PathNode, new()
 	{
 		if (location != null)
 		{
-			int num = AddItem(location);
-			if (num != -1)
+			int slotIndex = AddItem(location);
+			if (slotIndex != -1)
 			{
-				mList[num].NodeOn(isOn: true);
-				return num;
+				mList[slotIndex].NodeOn(isOn: true);
+				return slotIndex;
 			}
 		}
 		return -1;
@@ -223,11 +222,11 @@ public class PathNodeTracker<T> : LbManagedArray<T> where T : PathNode, new()
 	{
 		if (location != null)
 		{
-			int num = RemoveItem(location);
-			if (num != -1)
+			int slotIndex = RemoveItem(location);
+			if (slotIndex != -1)
 			{
-				mList[num].NodeOn(isOn: false);
-				return num;
+				mList[slotIndex].NodeOn(isOn: false);
+				return slotIndex;
 			}
 		}
 		return -1;

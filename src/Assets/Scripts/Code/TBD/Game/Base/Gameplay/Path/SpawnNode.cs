@@ -19,13 +19,13 @@ public class SpawnNode : PathNode
 		return mNearestPathNode != null;
 	}
 
-	public void ConnectToPathGraph(LbGraph mPathGraph)
+	public void ConnectToPathGraph(LbGraph pathGraph)
 	{
 		GridTile gridTile = MonoSingleton<GameControl>.Instance.mGameBoard.FindClosestWalkableGridTileTo(this);
 		if (gridTile != null)
 		{
 			mNearestPathNode = gridTile;
-			mPathGraph.AddDirectedEdge(this, gridTile);
+			pathGraph.AddDirectedEdge(this, gridTile);
 		}
 	}
 

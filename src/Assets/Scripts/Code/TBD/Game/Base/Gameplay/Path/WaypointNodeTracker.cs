@@ -5,25 +5,25 @@ public class WaypointNodeTracker : PathNodeTracker<WaypointNode>
 	public void ConnectWaypoints(LbSearchBase<GridTile> search)
 	{
 		LbSearchSolution<GridTile> pathSolution = new LbSearchSolution<GridTile>();
-		int num = -1;
+		int chainStartIndex = -1;
 		for (int i = 0; i < mList.Length; i++)
 		{
 			WaypointNode waypointNode = mList[i];
 			if (waypointNode != null && waypointNode.mGridPathNode != null)
 			{
-				if (num == -1)
+				if (chainStartIndex == -1)
 				{
-					num = i;
+					chainStartIndex = i;
 				}
-				WaypointNode waypointNode2 = null;
+				WaypointNode reachableNext = null;
 				if (i + 1 < mList.Length && mList[i + 1] != null && search.FindPath(waypointNode.mGridPathNode, mList[i + 1].mGridPathNode, ref pathSolution))
 				{
-					waypointNode2 = mList[i + 1];
+					reachableNext = mList[i + 1];
 				}
-				if (waypointNode2 == null)
+				if (reachableNext == null)
 				{
-					waypointNode.mIdxConnectedTo = num;
-					num = -1;
+					waypointNode.mIdxConnectedTo = chainStartIndex;
+					chainStartIndex = -1;
 				}
 				else
 				{
@@ -42,10 +42,10 @@ public class WaypointNodeTracker : PathNodeTracker<WaypointNode>
 				WaypointNode waypointNode = mList[i];
 				if (waypointNode != null && waypointNode.mGridPathNode == location)
 				{
-					WaypointNode waypointNode2 = mList[waypointNode.mIdxConnectedTo];
-					if (waypointNode2 != null)
+					WaypointNode connectedWaypoint = mList[waypointNode.mIdxConnectedTo];
+					if (connectedWaypoint != null)
 					{
-						return waypointNode2.mGridPathNode;
+						return connectedWaypoint.mGridPathNode;
 					}
 				}
 			}
