@@ -85,8 +85,7 @@ public class TuningBag
 	{		
 		using(StreamWriter sw = new StreamWriter(filePath))
 		{
-			string str = JsonConvert.SerializeObject(_bag, Formatting.Indented);
-			sw.Write(str);
+			sw.Write(JsonConvert.SerializeObject(_bag, Formatting.Indented));
 		}
 	}
 

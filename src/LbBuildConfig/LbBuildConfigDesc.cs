@@ -333,17 +333,17 @@ namespace LbBuildConfig
             {
                 TextAsset build_info = Resources.Load("AppInfo/build_info") as TextAsset;
                 string inputInfo = build_info.text;
-                string[] renderTypes = inputInfo.Split(new char[] {','});
+                string[] buildInfoParts = inputInfo.Split(new char[] {','});
                 
-                if(renderTypes.Length == 2)
+                if(buildInfoParts.Length == 2)
                 {
-                    if(!string.IsNullOrEmpty(renderTypes[0]))
+                    if(!string.IsNullOrEmpty(buildInfoParts[0]))
                     {
-                        buildDate = renderTypes[0];
+                        buildDate = buildInfoParts[0];
                     }
-                    if(!string.IsNullOrEmpty(renderTypes[1]))
+                    if(!string.IsNullOrEmpty(buildInfoParts[1]))
                     {
-                        buildCount = int.Parse(renderTypes[1]);
+                        buildCount = int.Parse(buildInfoParts[1]);
                     }
                 }
             }

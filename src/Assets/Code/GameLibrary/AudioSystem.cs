@@ -31,11 +31,11 @@ namespace LansaLix.Audio
 
             _audioSourcePool    = new ObjectPool<AudioSource>(() =>
             {
-                GameObject obj = new GameObject("AudioSource");
+                GameObject sourceObject = new GameObject("AudioSource");
 
-                obj.transform.parent = _audioGameObjectRootTransform;
+                sourceObject.transform.parent = _audioGameObjectRootTransform;
 
-                AudioSource source  = obj.AddComponent<AudioSource>();
+                AudioSource source  = sourceObject.AddComponent<AudioSource>();
                 source.playOnAwake  = false;
 
                 return source;

@@ -51,23 +51,23 @@ public class FriendLeaderboardListItem : WidgetBase
             return;
         }
         this.SocialFriend = friend;
-        bool flag = friend.UserId == MonoSingleton<AppConfig>.Instance.DataManager.SocialManager.UserId;
+        bool isLocalPlayer = friend.UserId == MonoSingleton<AppConfig>.Instance.DataManager.SocialManager.UserId;
         this._nameLabel.text = friend.FullName;
         if (!UIUtil.CanRenderAllGlyphs(this._nameLabel.bitmapFont.bmFont, this._nameLabel.text))
         {
-            this._nameLabel.text = ((!flag) ? Localization.Get("TXTID_SOCIAL_DEFAULT_NAME_OTHER") : Localization.Get("TXTID_SOCIAL_DEFAULT_NAME_YOU"));
+            this._nameLabel.text = !isLocalPlayer ? Localization.Get("TXTID_SOCIAL_DEFAULT_NAME_OTHER") : Localization.Get("TXTID_SOCIAL_DEFAULT_NAME_YOU");
         }
         else if (this._nameLabel.text.Length > 20)
         {
             this._nameLabel.text = this._nameLabel.text.Substring(0, 17) + "...";
         }
-        this._nameLabel.color = ((!flag) ? Color.white : Color.yellow);
+        this._nameLabel.color = !isLocalPlayer ? Color.white : Color.yellow;
         this._rankLabel.text = string.Format("{0}.", rank);
         this._numberOfStars.text = friend.GetTotalStars().ToString();
-        bool flag2 = MonoSingleton<AppConfig>.Instance.DataManager.SocialManager.HaveRecentlySentLifeToFriend(friend);
+        bool recentlySentLife = MonoSingleton<AppConfig>.Instance.DataManager.SocialManager.HaveRecentlySentLifeToFriend(friend);
         this._sendLifeButton.isEnabled = true;
-        this._sendLifeButton.gameObject.SetActive(!flag2 && !flag);
-        this._checkSpriteGO.SetActive(flag2);
+        this._sendLifeButton.gameObject.SetActive(!recentlySentLife && !isLocalPlayer);
+        this._checkSpriteGO.SetActive(recentlySentLife);
         if (friend.ProfilePicture != null)
         {
             this._friendPortraitTexture.mainTexture = friend.ProfilePicture;

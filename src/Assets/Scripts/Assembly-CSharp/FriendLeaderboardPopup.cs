@@ -32,13 +32,13 @@ public class FriendLeaderboardPopup : ModalPopupBase, IBackButtonResponder
         base.Awake();
         this._requestListItemPool = new ObjectPool<FriendLeaderboardListItem>(delegate
         {
-            FriendLeaderboardListItem component = UnityEngine.Object.Instantiate<GameObject>(this._friendListItemPrefab).GetComponent<FriendLeaderboardListItem>();
-            component.transform.parent = this._listTable.transform;
-            component.transform.localPosition = Vector3.zero;
-            component.transform.localScale = Vector3.one;
-            component.transform.SetAsLastSibling();
-            component.gameObject.SetActive(false);
-            return component;
+            FriendLeaderboardListItem listItem = UnityEngine.Object.Instantiate<GameObject>(this._friendListItemPrefab).GetComponent<FriendLeaderboardListItem>();
+            listItem.transform.parent = this._listTable.transform;
+            listItem.transform.localPosition = Vector3.zero;
+            listItem.transform.localScale = Vector3.one;
+            listItem.transform.SetAsLastSibling();
+            listItem.gameObject.SetActive(false);
+            return listItem;
         }, 10u, 10u);
         UIEventListener.Get(this._cancelButton.gameObject).onClick += delegate(GameObject go)
         {
@@ -84,28 +84,28 @@ public class FriendLeaderboardPopup : ModalPopupBase, IBackButtonResponder
             return;
         }
         GameDataManager dataManager = MonoSingleton<AppConfig>.Instance.DataManager;
-        SocialFriendWithApp socialFriendWithApp = new SocialFriendWithApp(dataManager.LocalPlayerData.FacebookId, dataManager.SocialManager.PlayerFirstName, dataManager.SocialManager.PlayerLastName, dataManager.LocalPlayerData.HighestLevelCompletedIndex, dataManager.LocalPlayerData.LevelScores, dataManager.LocalPlayerData.LevelStars, dataManager.SocialManager.PlayerProfilePicture);
-        socialFriends.Add(socialFriendWithApp);
+        SocialFriendWithApp playerSocialFriend = new SocialFriendWithApp(dataManager.LocalPlayerData.FacebookId, dataManager.SocialManager.PlayerFirstName, dataManager.SocialManager.PlayerLastName, dataManager.LocalPlayerData.HighestLevelCompletedIndex, dataManager.LocalPlayerData.LevelScores, dataManager.LocalPlayerData.LevelStars, dataManager.SocialManager.PlayerProfilePicture);
+        socialFriends.Add(playerSocialFriend);
         socialFriends.Sort((SocialFriendWithApp a, SocialFriendWithApp b) => a.GetTotalStars() - b.GetTotalStars());
         for (int i = socialFriends.Count - 1; i >= 0; i--)
         {
             SocialFriendWithApp socialFriend = socialFriends[i];
             if (socialFriend != null)
             {
-                int num = socialFriends.Count - i;
+                int rank = socialFriends.Count - i;
                 FriendLeaderboardListItem friendLeaderboardListItem = this._requestListItemPool.Retrieve();
-                friendLeaderboardListItem.transform.SetSiblingIndex(num);
+                friendLeaderboardListItem.transform.SetSiblingIndex(rank);
                 friendLeaderboardListItem.gameObject.SetActive(true);
-                friendLeaderboardListItem.Initialize(socialFriend, num);
+                friendLeaderboardListItem.Initialize(socialFriend, rank);
                 this._instantiatedListItems.Add(friendLeaderboardListItem);
             }
         }
-        socialFriends.Remove(socialFriendWithApp);
-        foreach (Transform transform in this._listTable.children)
+        socialFriends.Remove(playerSocialFriend);
+        foreach (Transform childTransform in this._listTable.children)
         {
-            if (!transform.gameObject.activeSelf)
+            if (!childTransform.gameObject.activeSelf)
             {
-                transform.SetAsLastSibling();
+                childTransform.SetAsLastSibling();
             }
         }
         this._listTable.Reposition();

@@ -130,9 +130,9 @@ namespace LansaLix.Social
                 highestCompletedLevel: 3, 
                 scores: new List<int>
                     {
-                        (int)(66666),
-                        (int)(2000),
-                        (int)(3000)
+                        66666,
+                        2000,
+                        3000
                     }, 
                 stars: new List<int>
                     {
@@ -149,8 +149,8 @@ namespace LansaLix.Social
                 highestCompletedLevel: 2, 
                 scores: new List<int>
                     {
-                        (int)(55555),
-                        (int)(1000)
+                        55555,
+                        1000
                     }, 
                 stars: new List<int>
                     {
@@ -167,8 +167,8 @@ namespace LansaLix.Social
                 highestCompletedLevel: 1, 
                 scores: new List<int>
                     {
-                        (int)(44444),
-                        (int)(2000)
+                        44444,
+                        2000
                     }, 
                 stars: new List<int>
                     {
@@ -185,8 +185,8 @@ namespace LansaLix.Social
                 highestCompletedLevel: 2, 
                 scores: new List<int>
                     { 
-                        (int)(77777),
-                        (int)(6238)
+                        77777,
+                        6238
                     }, 
                 stars: new List<int>
                     {
@@ -203,8 +203,8 @@ namespace LansaLix.Social
                 highestCompletedLevel: 2, 
                 scores: new List<int>
                     {
-                        (int)(88888),
-                        (int)(4231)
+                        88888,
+                        4231
                     }, 
                 stars: new List<int>
                     {
@@ -221,8 +221,8 @@ namespace LansaLix.Social
                 highestCompletedLevel: 2, 
                 scores: new List<int>
                     {
-                        (int)(421),
-                        (int)(54545)
+                        421,
+                        54545
                     }, 
                 stars: new List<int>
                     {
@@ -703,16 +703,16 @@ namespace LansaLix.Social
             {
                 return null;
             }
-            List<int> list = new List<int>();
+            List<int> intList = new List<int>();
             List<object> parseList = parseObjectField as List<object>;
             if (parseList != null)
             {
                 foreach (object item in parseList)
                 {
-                    list.Add(Convert.ToInt32(item));
+                    intList.Add(Convert.ToInt32(item));
                 }
             }
-            return list;
+            return intList;
         }
 
         protected override LansaLix.FileSystem.IAsyncToken<List<SocialRequest>> QueryPendingRequestsForPlayer()

@@ -685,8 +685,8 @@ namespace LansaLix.FileSystem
             LevelLossesBeforeCompletion.Clear();
             if (remoteUser.ContainsKey("LevelLossesBeforeCompletion"))
             {
-                IList<int> scores = remoteUser.Get<IList<int>>("LevelLossesBeforeCompletion");
-                LevelLossesBeforeCompletion.AddRange(scores);
+                IList<int> losses = remoteUser.Get<IList<int>>("LevelLossesBeforeCompletion");
+                LevelLossesBeforeCompletion.AddRange(losses);
             }
 
             // reset the recharge time
@@ -837,7 +837,7 @@ namespace LansaLix.FileSystem
             {
                 CompletedGates.Add(gatedLevelIndex);
                 // Always BUT only ONE gate available at any given time! We blow away your social gate results, if you unlock the gate independently
-                if (gatedLevelIndex >= (HighestLevelCompletedIndex) + 1)
+                if (gatedLevelIndex >= HighestLevelCompletedIndex + 1)
                 {
                     // clear gifts sent for unlocking the passed gate
                     GateTicketGifters.Clear();

@@ -167,9 +167,9 @@ namespace LansaLix.Social {
 		}
 
 		protected void OnSocialRequestsChanged() {
-			var scr = SocialRequestsChanged;
-			if ( scr != null ) {
-				scr( this, null );
+			var handler = SocialRequestsChanged;
+			if ( handler != null ) {
+				handler( this, null );
 			}
 		}
 
@@ -181,10 +181,10 @@ namespace LansaLix.Social {
 			}
 		}
 
-		protected virtual void OnSocialUserChanged( ParseUser obj ) {
+		protected virtual void OnSocialUserChanged( ParseUser user ) {
 			if ( null != SocialUserChanged ) {
 				UnityMainThreadRunner.Run(() => {
-					SocialUserChanged( obj );
+					SocialUserChanged( user );
 				});
 			}
 		}

@@ -10,7 +10,7 @@ using LansaLix.AdNetwork;
 public static class UIUtil
 {
     //Re-usable and static work-cache for the COMPARER delegate
-    static Comparison< InjectLinkage > tz;
+    static Comparison< InjectLinkage > _linkageComparer;
     static readonly InjectLinkage[] _linkageWorkCache = new InjectLinkage[ 10 ];
 
     public static void InjectLinkages( MonoBehaviour instance )
@@ -325,10 +325,10 @@ public static class UIUtil
             if( videoAdResult.Success ) {
                 int reward = videoAdResult.Value;
                 if( reward > 0 ) {
-                    ((MonoSingleton<AppConfig>.Instance.Analytics )).LogEvent("Monetization_Coin_Reward_Ad_Watched");
-                    ((MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData)).AddCurrency(reward);
-                    ((MonoSingleton<AppConfig>.Instance.DataManager)).SaveLocalPlayer();
-                    ((MonoSingleton<UIController>.Instance.GetWidget<AdRewardPopupWidget>() )).OpenPopup(reward, () => SetInteractiveUiElementsEnabled( initiatingObject, true ) );
+                    MonoSingleton<AppConfig>.Instance.Analytics.LogEvent("Monetization_Coin_Reward_Ad_Watched");
+                    MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.AddCurrency(reward);
+                    MonoSingleton<AppConfig>.Instance.DataManager.SaveLocalPlayer();
+                    MonoSingleton<UIController>.Instance.GetWidget<AdRewardPopupWidget>().OpenPopup(reward, () => SetInteractiveUiElementsEnabled( initiatingObject, true ) );
                 }
                 else {
                     SetInteractiveUiElementsEnabled( initiatingObject, true );

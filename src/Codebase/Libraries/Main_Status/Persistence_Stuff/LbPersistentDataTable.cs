@@ -207,7 +207,7 @@ public class LbPersistentDataTable
 			return Convert.ToInt32(mDataTable[key]);
 		}
 		
-		return (int)0;
+		return 0;
 	}
 	
 	public int GetInt(string key, int defaultValue) 
@@ -229,7 +229,7 @@ public class LbPersistentDataTable
 			return Convert.ToSingle(mDataTable[key]);
 		}
 		
-		return (float)0.0f;
+		return 0.0f;
 	}
 	
 	public float GetFloat(string key, float defaultValue) 

@@ -273,13 +273,13 @@ public class LbResource : MonoBehaviour
 			
 			if (File.Exists(fullPathName))
 			{
-				using (FileStream FileStream = new FileStream(fullPathName, FileMode.Open))
+				using (FileStream fileStream = new FileStream(fullPathName, FileMode.Open))
 				{
 					try 
 					{
 						// deserialize it
-						StreamReader r = new StreamReader(FileStream);
-						return JsonConvert.DeserializeObject<T>(r.ReadToEnd(), mJsonSettings);  
+						StreamReader streamReader = new StreamReader(fileStream);
+						return JsonConvert.DeserializeObject<T>(streamReader.ReadToEnd(), mJsonSettings);  
 					}
 
 					catch (JsonSerializationException) 

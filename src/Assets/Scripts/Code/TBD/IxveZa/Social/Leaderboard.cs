@@ -8,36 +8,36 @@ namespace LansaLix.Social
 	{
 		public static List<LeaderboardEntry> GetLeaderboardEntries(int levelIndex, int maxCount)
 		{
-			List<LeaderboardEntry> list = new List<LeaderboardEntry>();
+			List<LeaderboardEntry> entries = new List<LeaderboardEntry>();
 			FileSystem.GameDataManager dataManager = MonoSingleton<AppConfig>.Instance.DataManager;
 			if (dataManager.SocialManager.Loaded)
 			{
 				int bestScoreForLevel = dataManager.LocalPlayerData.GetBestScoreForLevel(levelIndex);
 				if (bestScoreForLevel > 0)
 				{
-					SocialFriendWithApp social = new SocialFriendWithApp(dataManager.LocalPlayerData.FacebookId, dataManager.SocialManager.PlayerFirstName, dataManager.SocialManager.PlayerLastName, dataManager.LocalPlayerData.HighestLevelCompletedIndex, dataManager.LocalPlayerData.LevelScores, dataManager.LocalPlayerData.LevelStars, dataManager.SocialManager.PlayerProfilePicture);
-					list.Add(new LeaderboardEntry(isPlayer: true, bestScoreForLevel, social));
+					SocialFriendWithApp playerSocialFriend = new SocialFriendWithApp(dataManager.LocalPlayerData.FacebookId, dataManager.SocialManager.PlayerFirstName, dataManager.SocialManager.PlayerLastName, dataManager.LocalPlayerData.HighestLevelCompletedIndex, dataManager.LocalPlayerData.LevelScores, dataManager.LocalPlayerData.LevelStars, dataManager.SocialManager.PlayerProfilePicture);
+					entries.Add(new LeaderboardEntry(isPlayer: true, bestScoreForLevel, playerSocialFriend));
 				}
-				List<SocialFriendWithApp> list2 = (from friend in dataManager.SocialManager.SocialFriendWithAppList
+				List<SocialFriendWithApp> rankedFriends = (from friend in dataManager.SocialManager.SocialFriendWithAppList
 					where friend.GetBestScoreForLevel(levelIndex) > 0
 					orderby friend.GetBestScoreForLevel(levelIndex) descending
 					select friend).ToList();
-				foreach (SocialFriendWithApp item in list2)
+				foreach (SocialFriendWithApp rankedFriend in rankedFriends)
 				{
-					list.Add(new LeaderboardEntry(isPlayer: false, item.GetBestScoreForLevel(levelIndex), item));
+					entries.Add(new LeaderboardEntry(isPlayer: false, rankedFriend.GetBestScoreForLevel(levelIndex), rankedFriend));
 				}
-				list.Sort((LeaderboardEntry x, LeaderboardEntry y) => y.Score.CompareTo(x.Score));
-				foreach (LeaderboardEntry item2 in list)
+				entries.Sort((LeaderboardEntry x, LeaderboardEntry y) => y.Score.CompareTo(x.Score));
+				foreach (LeaderboardEntry entry in entries)
 				{
-					item2.Rank = list.IndexOf(item2) + 1;
+					entry.Rank = entries.IndexOf(entry) + 1;
 				}
-				list.RemoveAll((LeaderboardEntry entry) => !entry.IsPlayer && entry.Rank > maxCount);
-				if (list.Count > maxCount)
+				entries.RemoveAll((LeaderboardEntry entry) => !entry.IsPlayer && entry.Rank > maxCount);
+				if (entries.Count > maxCount)
 				{
-					list.RemoveAt(list.FindLastIndex((LeaderboardEntry entry) => !entry.IsPlayer));
+					entries.RemoveAt(entries.FindLastIndex((LeaderboardEntry entry) => !entry.IsPlayer));
 				}
 			}
-			return list;
+			return entries;
 		}
 	}
 }

@@ -59,7 +59,7 @@ namespace LansaLix.Social
 
 		public override string ToString()
 		{
-			return $"[SocialFriend: FacebookId={base.UserId}, Name={base.FirstName}, HighestLevelCompleted={HighestLevelCompleted}, LevelScores={LevelScores}, LevelStarsTotal={GetTotalStars()}, ProfilePicture={((!(ProfilePicture != null)) ? "(null)" : "(texture)")}]";
+			return $"[SocialFriend: FacebookId={base.UserId}, Name={base.FirstName}, HighestLevelCompleted={HighestLevelCompleted}, LevelScores={LevelScores}, LevelStarsTotal={GetTotalStars()}, ProfilePicture={(!(ProfilePicture != null) ? "(null)" : "(texture)")}]";
 		}
 	}
 }
