@@ -107,27 +107,27 @@ public class ShopPopup : ModalPopupBase, IBackButtonResponder
 	{
 		CurrencyTuningData currencyData = AppConfig.Instance.DataManager.CurrencyData;
 		CurrencyPackTuningData smallPackData = currencyData.GetCurrencyPackTuningData(CurrencyTuningData.CurrencyPackSize.Small);
-		if (smallPackData.Size != 0)
+		if (smallPackData.Size != CurrencyTuningData.CurrencyPackSize.None)
 		{
 			_smallPackAmountLabel.text = string.Format("+{0}", UIUtil.ToFormattedString(smallPackData.Amount));
 			_smallPackPriceLabel.text = AppConfig.Instance.IAPManager.GetCurrencyPackCost(CurrencyTuningData.CurrencyPackSize.Small);
 		}
 		CurrencyPackTuningData mediumPackData = currencyData.GetCurrencyPackTuningData(CurrencyTuningData.CurrencyPackSize.Medium);
-		if (mediumPackData.Size != 0)
+		if (mediumPackData.Size != CurrencyTuningData.CurrencyPackSize.None)
 		{
 			_mediumPackAmountLabel.text = string.Format("+{0}", UIUtil.ToFormattedString(mediumPackData.Amount));
 			_mediumPackPriceLabel.text = AppConfig.Instance.IAPManager.GetCurrencyPackCost(CurrencyTuningData.CurrencyPackSize.Medium);
 			_mediumSavingsLabel.text = string.Format(Localization.Get("TXTID_PURCHASE_FREE_AMOUNT"), UIUtil.ToFormattedString(mediumPackData.ExtraBonusAmount));
 		}
 		CurrencyPackTuningData largePackData = currencyData.GetCurrencyPackTuningData(CurrencyTuningData.CurrencyPackSize.Big);
-		if (largePackData.Size != 0)
+		if (largePackData.Size != CurrencyTuningData.CurrencyPackSize.None)
 		{
 			_largePackAmountLabel.text = string.Format("+{0}", UIUtil.ToFormattedString(largePackData.Amount));
 			_largePackPriceLabel.text = AppConfig.Instance.IAPManager.GetCurrencyPackCost(CurrencyTuningData.CurrencyPackSize.Big);
 			_largeSavingsLabel.text = string.Format(Localization.Get("TXTID_PURCHASE_FREE_AMOUNT"), UIUtil.ToFormattedString(largePackData.ExtraBonusAmount));
 		}
 		CurrencyPackTuningData majesticPackData = currencyData.GetCurrencyPackTuningData(CurrencyTuningData.CurrencyPackSize.Majestic);
-		if (majesticPackData.Size != 0)
+		if (majesticPackData.Size != CurrencyTuningData.CurrencyPackSize.None)
 		{
 			_majesticPackAmountLabel.text = string.Format("+{0}", UIUtil.ToFormattedString(majesticPackData.Amount));
 			_majesticPackPriceLabel.text = AppConfig.Instance.IAPManager.GetCurrencyPackCost(CurrencyTuningData.CurrencyPackSize.Majestic);

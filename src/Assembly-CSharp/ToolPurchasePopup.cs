@@ -183,7 +183,7 @@ public class ToolPurchasePopup : WidgetBase, IBackButtonResponder
 		_labelPurchaseCount.text = "x " + AppConfig.Instance.DataManager.LocalPlayerData.MaxLives;
 		_levelIndexForPurchase = levelIndex;
 		_currentPurchaseType = PurchaseType.Lives;
-		_currentPurchaseLocation = ((Application.loadedLevelName == "FrontEnd") ? "Front End" : "In Game");
+		_currentPurchaseLocation = (Application.loadedLevelName == "FrontEnd") ? "Front End" : "In Game";
 	}
 
 	public void InitializeForGateUnlockPurchase(int gateIndex, Action<bool> closeAction)
@@ -324,12 +324,12 @@ public class ToolPurchasePopup : WidgetBase, IBackButtonResponder
 	private void OpenShopPopup()
 	{
 		UIUtil.SetInteractiveUiElementsEnabled(base.gameObject, false);
-		ShopPopup widget = MonoSingleton<UIController>.Instance.GetWidget<ShopPopup>();
-		widget.SetHideAction(delegate
+		ShopPopup shopPopup = MonoSingleton<UIController>.Instance.GetWidget<ShopPopup>();
+		shopPopup.SetHideAction(delegate
 		{
 			UIUtil.SetInteractiveUiElementsEnabled(base.gameObject, true);
 			_balanceAmountLabel.text = AppConfig.Instance.DataManager.LocalPlayerData.Currency.ToString();
 		});
-		widget.Show();
+		shopPopup.Show();
 	}
 }

@@ -156,7 +156,7 @@ public class MapScreen : ScreenBase
             }
             else
             {
-                levelSelectButtonGameObject = (Instantiate<GameObject>(LevelSelectButtonPrefab));
+                levelSelectButtonGameObject = Instantiate<GameObject>(LevelSelectButtonPrefab);
                 if (levelSelectButtonGameObject == null)
                 {
                     break;
@@ -182,7 +182,7 @@ public class MapScreen : ScreenBase
 
         for (int mapBoundaryIterator = 0; mapBoundaryIterator < boundaryTransform.childCount; mapBoundaryIterator++)
         {
-            GameObject boundaryCheckPointGameObject = (Instantiate<GameObject>(_dummyUiWidgetPrefab));
+            GameObject boundaryCheckPointGameObject = Instantiate<GameObject>(_dummyUiWidgetPrefab);
 
             if (boundaryCheckPointGameObject == null)
             {
@@ -405,13 +405,13 @@ public class MapScreen : ScreenBase
 
             if (MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.HighestLevelCompletedIndex != nextGateLevelIndex)
             {
-                int levelIndex1 = MapNodeList.GetChapterStartIndex(MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.HighestLevelCompletedIndex);
+                int chapterStartIndex = MapNodeList.GetChapterStartIndex(MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.HighestLevelCompletedIndex);
 
-                int starsEarnedThisLevel =
-                    MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.GetStarsEarnedForChapter(levelIndex1, nextGateLevelIndex);
+                int starsEarnedThisChapter =
+                    MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.GetStarsEarnedForChapter(chapterStartIndex, nextGateLevelIndex);
 
                 // We can only complete gates with stars if we earned all the stars possible on that chapter.
-                bool canCompleteGateWithStars = (starsEarnedThisLevel == (nextGateLevelIndex - levelIndex1) * 3);
+                bool canCompleteGateWithStars = (starsEarnedThisChapter == (nextGateLevelIndex - chapterStartIndex) * 3);
 
                 if (canCompleteGateWithStars)
                 {
@@ -696,21 +696,21 @@ public class MapScreen : ScreenBase
 
             _instantiatedMapPlayerFreindWidgets[nodeLevelIndex].Add(socialMapPlayerWidget);
 
-            socialMapPlayerWidget.transform.localPosition = targetPos + new Vector3(60 + i*10, i*10, 0+(i));
+            socialMapPlayerWidget.transform.localPosition = targetPos + new Vector3(60 + i*10, i*10, 0+i);
         }
         _friendLeaderboardButton.gameObject.SetActive(MonoSingleton<AppConfig>.Instance.DataManager.SocialManager.IsLoggedIn);
     }
 
     private void HideSocialFriendsOnMap()
     {
-        foreach (var list in _instantiatedMapPlayerFreindWidgets.Values)
+        foreach (var friendWidgets in _instantiatedMapPlayerFreindWidgets.Values)
         {
-            foreach (var item in list)
+            foreach (var friendWidget in friendWidgets)
             {
-                item.gameObject.SetActive(false);
-                _mapPlayerWidgetPool.Release(item);
+                friendWidget.gameObject.SetActive(false);
+                _mapPlayerWidgetPool.Release(friendWidget);
             }
-            list.Clear();
+            friendWidgets.Clear();
         }
 
         _instantiatedMapPlayerFreindWidgets.Clear();

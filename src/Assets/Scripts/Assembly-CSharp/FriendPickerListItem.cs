@@ -27,9 +27,9 @@ public class FriendPickerListItem : MonoBehaviour
         UIEventListener.Get(this._addFriendButton.gameObject).onClick += delegate(GameObject go)
         {
             MonoSingleton<AppConfig>.Instance.AudioSystem.Play("ButtonPress", false, 0f, false);
-            bool flag = !this._checkMarkGameObject.activeSelf;
-            this._plusGroupGameObject.SetActive(!flag);
-            this._checkMarkGameObject.SetActive(flag);
+            bool isNowSelected = !this._checkMarkGameObject.activeSelf;
+            this._plusGroupGameObject.SetActive(!isNowSelected);
+            this._checkMarkGameObject.SetActive(isNowSelected);
             if (this._onClick != null)
             {
                 this._onClick(this.AssociatedFriend);

@@ -121,7 +121,7 @@ public class FriendPickerPopup : ModalPopupBase, IBackButtonResponder
             }
             break;
         }
-        this._numPages = Mathf.CeilToInt((float)this._sortedFriendList.Count / 7f);
+        this._numPages = Mathf.CeilToInt((float)this._sortedFriendList.Count / FRIENDS_PER_PAGE);
         this._previousPageButton.gameObject.SetActive(this._numPages > 1);
         this._nextPageButton.gameObject.SetActive(this._numPages > 1);
         this._pageLabel.gameObject.SetActive(this._numPages > 1);
@@ -148,28 +148,28 @@ public class FriendPickerPopup : ModalPopupBase, IBackButtonResponder
 
     private void Refill()
     {
-        int num = this._currentPage * 7;
-        for (int i = 0; i < 7; i++)
+        int firstIndexOnPage = this._currentPage * FRIENDS_PER_PAGE;
+        for (int i = 0; i < FRIENDS_PER_PAGE; i++)
         {
-            if (num + i >= this._sortedFriendList.Count)
+            if (firstIndexOnPage + i >= this._sortedFriendList.Count)
             {
                 this._friendListItems[i].gameObject.SetActive(false);
             }
             else
             {
-                SocialFriendGeneric socialFriendGeneric = this._sortedFriendList[num + i];
+                SocialFriendGeneric friend = this._sortedFriendList[firstIndexOnPage + i];
                 this._friendListItems[i].gameObject.SetActive(true);
-                this._friendListItems[i].Initialize(socialFriendGeneric, this._chosenFriends.Contains(socialFriendGeneric), new Action<SocialFriendGeneric>(this.OnFriendClicked));
-                if (socialFriendGeneric is SocialFriendWithApp && (socialFriendGeneric as SocialFriendWithApp).ProfilePicture != null)
+                this._friendListItems[i].Initialize(friend, this._chosenFriends.Contains(friend), new Action<SocialFriendGeneric>(this.OnFriendClicked));
+                if (friend is SocialFriendWithApp && (friend as SocialFriendWithApp).ProfilePicture != null)
                 {
-                    this._friendListItems[i].SetProfileTexture((socialFriendGeneric as SocialFriendWithApp).ProfilePicture);
+                    this._friendListItems[i].SetProfileTexture((friend as SocialFriendWithApp).ProfilePicture);
                 }
                 else
                 {
                     this._friendListItems[i].SetProfileTexture(this._defaultPortraitTexture);
-                    if (!this._pendingProfileTextureDownloadList.Contains(socialFriendGeneric))
+                    if (!this._pendingProfileTextureDownloadList.Contains(friend))
                     {
-                        this._pendingProfileTextureDownloadList.Add(socialFriendGeneric);
+                        this._pendingProfileTextureDownloadList.Add(friend);
                     }
                 }
             }

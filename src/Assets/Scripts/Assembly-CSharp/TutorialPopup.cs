@@ -59,7 +59,7 @@ public class TutorialPopup : WidgetBase
     {
         this._arrowRootTransform.gameObject.SetActive(true);
         this._arrowRootTransform.localPosition = targetPosition;
-        this._arrowIcon.spriteName = (!showAsHandIcon ? "Icon_TutorialArrow" : "Icon_TutorialHand");
+        this._arrowIcon.spriteName = !showAsHandIcon ? "Icon_TutorialArrow" : "Icon_TutorialHand";
         this._arrowIcon.MakePixelPerfect();
         this._arrowIcon.alpha = 1f;
         if (showAsHandIcon)
@@ -80,10 +80,10 @@ public class TutorialPopup : WidgetBase
             this._arrowTranslationSequence.Append(HOTween.To(this._arrowRootTransform, 0.15f, new TweenParms().Prop("localScale", UnityEngine.Vector3.one * 0.8f).Ease(EaseType.Linear)));
             this._arrowTranslationSequence.AppendCallback(delegate(TweenEvent data)
             {
-                ParticleSystem component = LbUtil.AddChild(base.gameObject, this._tapVfxPrefab).GetComponent<ParticleSystem>();
-                component.transform.localPosition = this._arrowRootTransform.localPosition;
-                component.Play();
-                MonoSingleton<UIController>.Instance.DestroyWhenDoneEmitting(component);
+                ParticleSystem tapVfx = LbUtil.AddChild(base.gameObject, this._tapVfxPrefab).GetComponent<ParticleSystem>();
+                tapVfx.transform.localPosition = this._arrowRootTransform.localPosition;
+                tapVfx.Play();
+                MonoSingleton<UIController>.Instance.DestroyWhenDoneEmitting(tapVfx);
             }, new object[0]);
             this._arrowTranslationSequence.AppendInterval(0.25f);
             this._arrowTranslationSequence.Append(HOTween.To(this._arrowRootTransform, 0.75f, new TweenParms().Prop("localPosition", animationDestination).Ease(EaseType.EaseInOutSine)));
@@ -99,9 +99,9 @@ public class TutorialPopup : WidgetBase
         }
         else
         {
-            this._arrowRootTransform.localPosition += ((!showAsHandIcon) ? new UnityEngine.Vector3(20f, 20f) : UnityEngine.Vector3.zero);
+            this._arrowRootTransform.localPosition += !showAsHandIcon ? new UnityEngine.Vector3(20f, 20f) : UnityEngine.Vector3.zero;
             this._arrowTranslationSequence = new Sequence(new SequenceParms().Loops(-1, LoopType.Yoyo));
-            this._arrowTranslationSequence.Append(HOTween.To(this._arrowRootTransform, 1f, new TweenParms().Prop("localPosition", (!showAsHandIcon) ? new UnityEngine.Vector3(-20f, -20f) : new UnityEngine.Vector3(20f, -20f), true).Ease(EaseType.EaseInOutCubic)));
+            this._arrowTranslationSequence.Append(HOTween.To(this._arrowRootTransform, 1f, new TweenParms().Prop("localPosition", !showAsHandIcon ? new UnityEngine.Vector3(-20f, -20f) : new UnityEngine.Vector3(20f, -20f), true).Ease(EaseType.EaseInOutCubic)));
             this._arrowTranslationSequence.Play();
         }
     }
@@ -111,11 +111,11 @@ public class TutorialPopup : WidgetBase
     public void ShowHighlight(TutorialStepDesc.HighlightTypes highlightType, UnityEngine.Vector3 position, float rotation, UnityEngine.Vector2 scale)
     {
         this.DimmerEnabled = false;
-        GameObject gameObject = this._instantiatedHighlights[(int)highlightType];
-        gameObject.SetActive(true);
-        gameObject.transform.localPosition = new UnityEngine.Vector3(position.x, position.y, 10f);
-        gameObject.transform.localScale = new UnityEngine.Vector3(scale.x, scale.y, 1f);
-        gameObject.transform.localRotation = UnityEngine.Quaternion.Euler(0f, 0f, rotation);
+        GameObject highlight = this._instantiatedHighlights[(int)highlightType];
+        highlight.SetActive(true);
+        highlight.transform.localPosition = new UnityEngine.Vector3(position.x, position.y, 10f);
+        highlight.transform.localScale = new UnityEngine.Vector3(scale.x, scale.y, 1f);
+        highlight.transform.localRotation = UnityEngine.Quaternion.Euler(0f, 0f, rotation);
     }
 
     public override void Hide()
@@ -143,15 +143,15 @@ public class TutorialPopup : WidgetBase
         {
             while (enumerator.MoveNext())
             {
-                GameObject current = enumerator.Current;
-                GameObject gameObject = LbUtil.AddChild(base.gameObject, current);
-                MeshRenderer[] componentsInChildren = gameObject.GetComponentsInChildren<MeshRenderer>();
-                for (int i = 0; i < componentsInChildren.Length; i++)
+                GameObject highlightPrefab = enumerator.Current;
+                GameObject highlight = LbUtil.AddChild(base.gameObject, highlightPrefab);
+                MeshRenderer[] meshRenderers = highlight.GetComponentsInChildren<MeshRenderer>();
+                for (int i = 0; i < meshRenderers.Length; i++)
                 {
-                    Renderer renderer = componentsInChildren[i];
+                    Renderer renderer = meshRenderers[i];
                     renderer.sharedMaterial.renderQueue = 3079;
                 }
-                this._instantiatedHighlights.Add(gameObject);
+                this._instantiatedHighlights.Add(highlight);
             }
         }
         this._dimmer.GetComponent<MeshRenderer>().sharedMaterial.renderQueue = 3079;

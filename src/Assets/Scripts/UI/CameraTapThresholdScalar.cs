@@ -7,7 +7,7 @@ public class CameraTapThresholdScalar : MonoBehaviour
 		UICamera camera = GetComponent<UICamera>();
 		if ( camera != null )
 		{
-			camera.touchClickThreshold = (float)(Screen.width / 540.0f * 100);
+			camera.touchClickThreshold = Screen.width / 540.0f * 100;
 		}
 	}
 }

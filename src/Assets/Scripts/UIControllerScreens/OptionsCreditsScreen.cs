@@ -93,9 +93,9 @@ public class OptionsCreditsScreen : ScreenBase
 	{
 		base.EnterScreen(context);
 		_socialLogoutButton.gameObject.SetActive(MonoSingleton<AppConfig>.Instance.DataManager.SocialManager.IsLoggedIn);
-		float num = _creditsPanel.baseClipRegion.w * 0.5f;
-		_creditsLabel.transform.localPosition = new Vector3(0f, 0f - num, -1f);
-		_creditsTween = HOTween.To(_creditsLabel.transform, 30f, new TweenParms().Prop("localPosition", new Vector3(0f, (float)_creditsLabel.height + num, -1f)).Loops(-1, LoopType.Restart).Ease(EaseType.Linear));
+		float halfClipHeight = _creditsPanel.baseClipRegion.w * 0.5f;
+		_creditsLabel.transform.localPosition = new Vector3(0f, 0f - halfClipHeight, -1f);
+		_creditsTween = HOTween.To(_creditsLabel.transform, 30f, new TweenParms().Prop("localPosition", new Vector3(0f, (float)_creditsLabel.height + halfClipHeight, -1f)).Loops(-1, LoopType.Restart).Ease(EaseType.Linear));
 		_notificationsCheckbox.value = !MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.DisableNotifications;
 		UpdateFacebookButton();
 		_userIdLabel.text = ((!MonoSingleton<AppConfig>.Instance.DataManager.SocialManager.IsLoggedIn) ? string.Empty : string.Format("UID: {0}", MonoSingleton<AppConfig>.Instance.DataManager.SocialManager.UserId));

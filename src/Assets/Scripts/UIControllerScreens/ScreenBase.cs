@@ -9,8 +9,7 @@ public class ScreenBase : MonoBehaviour, IBackButtonResponder
 	{
 		get
 		{
-			UIButton componentInChildren = GetComponentInChildren<UIButton>();
-			return componentInChildren.isEnabled;
+			return GetComponentInChildren<UIButton>().isEnabled;
 		}
 		set
 		{

@@ -20,10 +20,10 @@ public class AdRewardPopupWidget : WidgetBase
 
 	public void OpenPopup(int reward, Action callback)
 	{
-		string text = Localization.Get("TXTID_VIDEO_COMPLETE_BODY");
-		if (text != null)
+		string rewardFormat = Localization.Get("TXTID_VIDEO_COMPLETE_BODY");
+		if (rewardFormat != null)
 		{
-			_rewardLabel.text = string.Format(text, reward);
+			_rewardLabel.text = string.Format(rewardFormat, reward);
 		}
 		else
 		{

@@ -27,7 +27,7 @@ public class AnnouncementPopupWidget : ModalPopupBase, IBackButtonResponder
 
 	private string[] _announcementList;
 
-	private int _annoucementIndex;
+	private int _announcementIndex;
 
 	public string Title
 	{
@@ -119,23 +119,23 @@ public class AnnouncementPopupWidget : ModalPopupBase, IBackButtonResponder
 	private void SetAnnouncementList(string[] list)
 	{
 		_announcementList = list;
-		_annoucementIndex = 0;
+		_announcementIndex = 0;
 	}
 
 	private void ClearAnnouncementList()
 	{
 		_announcementList = null;
-		_annoucementIndex = 0;
+		_announcementIndex = 0;
 	}
 
 	private string GetNextAnnouncement()
 	{
-		return (!HaveMoreAnnouncements()) ? string.Empty : _announcementList[_annoucementIndex++];
+		return (!HaveMoreAnnouncements()) ? string.Empty : _announcementList[_announcementIndex++];
 	}
 
 	private bool HaveMoreAnnouncements()
 	{
-		return _announcementList != null && _annoucementIndex < _announcementList.Length;
+		return _announcementList != null && _announcementIndex < _announcementList.Length;
 	}
 
 	private void UpdateConfirmButtonDisplay()

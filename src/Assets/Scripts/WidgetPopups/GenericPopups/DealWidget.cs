@@ -25,18 +25,18 @@ public class DealWidget : WidgetBase
 
 	public void UpdateTimer(TimeSpan timeDisplay)
 	{
-		int num = 24 * timeDisplay.Days + timeDisplay.Hours;
-		if (num > 99)
+		int totalHours = 24 * timeDisplay.Days + timeDisplay.Hours;
+		if (totalHours > 99)
 		{
-			_dealLabel.text = string.Format("{0:D3}:{1:D2}", num, timeDisplay.Minutes);
+			_dealLabel.text = string.Format("{0:D3}:{1:D2}", totalHours, timeDisplay.Minutes);
 		}
-		else if (num < 1)
+		else if (totalHours < 1)
 		{
 			_dealLabel.text = string.Format("{0:D2}:{1:D2}", timeDisplay.Minutes, timeDisplay.Seconds);
 		}
 		else
 		{
-			_dealLabel.text = string.Format("{0:D2}:{1:D2}", num, timeDisplay.Minutes);
+			_dealLabel.text = string.Format("{0:D2}:{1:D2}", totalHours, timeDisplay.Minutes);
 		}
 	}
 }

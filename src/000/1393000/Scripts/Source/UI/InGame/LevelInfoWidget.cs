@@ -266,8 +266,8 @@ public class LevelInfoWidget : ModalPopupBase, IBackButtonResponder
             UIUtil.SetInteractiveUiElementsEnabled(gameObject, false);
             UIUtil.SetInteractiveUiElementsEnabled(_highScoresWidget.gameObject, false);
 
-            string margsMaxedCopy = Localization.Get("TXTID_BUY_TOOL_MAXED_BODY");
-            MonoSingleton<UIController>.Instance.GetWidget<GenericPopupWidget>().OpenPopup(Localization.Get("TXTID_BUY_TOOL"), margsMaxedCopy, true, () =>
+            string toolMaxedCopy = Localization.Get("TXTID_BUY_TOOL_MAXED_BODY");
+            MonoSingleton<UIController>.Instance.GetWidget<GenericPopupWidget>().OpenPopup(Localization.Get("TXTID_BUY_TOOL"), toolMaxedCopy, true, () =>
             {
                 UIUtil.SetInteractiveUiElementsEnabled(gameObject, true);
                 UIUtil.SetInteractiveUiElementsEnabled(_highScoresWidget.gameObject, true);

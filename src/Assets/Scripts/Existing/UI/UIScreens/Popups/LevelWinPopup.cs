@@ -62,7 +62,7 @@ public class LevelWinPopup : ModalPopupBase, IBackButtonResponder
 			_scoreLabelReward.transform.parent.gameObject.SetActive(true);
 
 			_rewardLabelTitle.transform.parent.gameObject.SetActive(true);
-			_rewardLabelCounter.text = System.String.Format(Localization.Get("TXTID_TREASURE_COUNTER"), (int)MonoSingleton<AppConfig>.Instance.DataManager.TuningBag.GetInt("currency_three_star_reward"));
+			_rewardLabelCounter.text = System.String.Format(Localization.Get("TXTID_TREASURE_COUNTER"), MonoSingleton<AppConfig>.Instance.DataManager.TuningBag.GetInt("currency_three_star_reward"));
 		}
 		else
 		{
@@ -90,7 +90,7 @@ public class LevelWinPopup : ModalPopupBase, IBackButtonResponder
 		_retryLabel.text = Localization.Get("TXTID_BUTTON_RETRY");
 
 		// figure out target score
-		var score1 = 0;
+		var nextStarTargetScore = 0;
 
 		// get level for this level number
 		var digestData = MonoSingleton<AppConfig>.Instance.DataManager.LevelDigest.GetDigestForLevelNumber(levelNumber);
@@ -102,16 +102,16 @@ public class LevelWinPopup : ModalPopupBase, IBackButtonResponder
 			switch (numStars)
 			{
 				case 1:
-					score1 = digestData.ScoreForTwoStars;
+					nextStarTargetScore = digestData.ScoreForTwoStars;
 					break;
 				case 2:
-					score1 = digestData.ScoreForThreeStars;
+					nextStarTargetScore = digestData.ScoreForThreeStars;
 					break;
 			}
 		}
 
 		_nextStarLabel.text = System.String.Format(Localization.Get("TXTID_SCORE_TARGET"),
-			UIUtil.ToFormattedString(score1));
+			UIUtil.ToFormattedString(nextStarTargetScore));
 
 		var widgetHighScores = MonoSingleton<UIController>.Instance.GetWidget<LevelHighScoresWidget>();
 		widgetHighScores.SetupLeaderboardDisplay(levelNumber);

@@ -124,8 +124,7 @@ public class InGameHudCoinExplosion : WidgetBase, IBackButtonResponder, ILbEvent
             // We don't care about input cause game is in process of shutting down and we don't wanna glitch out
             return;
         }
-        OptionsWidget ow = MonoSingleton<UIController>.Instance.GetWidget<OptionsWidget>();
-        ow.ShowQuitDialog(true);
+        MonoSingleton<UIController>.Instance.GetWidget<OptionsWidget>().ShowQuitDialog(true);
     }
 
     private void Start()
@@ -147,8 +146,8 @@ public class InGameHudCoinExplosion : WidgetBase, IBackButtonResponder, ILbEvent
                 if (mBonusAmountCurrent < mBonusAmountTotal)
                 {
                     ++mBonusAmountCurrent;
-                    int addValue = MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.Currency + mBonusAmountCurrent;
-                    _coinAmountLabel.text = addValue.ToString();
+                    int displayedAmount = MonoSingleton<AppConfig>.Instance.DataManager.LocalPlayerData.Currency + mBonusAmountCurrent;
+                    _coinAmountLabel.text = displayedAmount.ToString();
                 }
                 else
                 {

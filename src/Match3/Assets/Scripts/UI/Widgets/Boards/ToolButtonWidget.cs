@@ -75,18 +75,18 @@ public class ToolButtonWidget : WidgetBase
     {
         get
         {
-            Collider collder = GetComponent<Collider>();
-            return collder && collder.enabled;
+            Collider buttonCollider = GetComponent<Collider>();
+            return buttonCollider && buttonCollider.enabled;
         }
         set
         {
-            Collider collder = GetComponent<Collider>();
-            if (!collder)
+            Collider buttonCollider = GetComponent<Collider>();
+            if (!buttonCollider)
             {
                 return;
             }
 
-            collder.enabled = value;
+            buttonCollider.enabled = value;
 
             if ((_linkedTool != null)
                 && (_linkedTool.mActivateType == HeroAbility.ActivationType.ChargeUp))

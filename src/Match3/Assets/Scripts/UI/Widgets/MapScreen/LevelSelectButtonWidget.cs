@@ -78,18 +78,18 @@ public class LevelSelectButtonWidget : MonoBehaviour
         }
     }
 
-    public IEnumerator GateUnlockVisualSequence(GameObject gateUnlcockVfxPrefab)
+    public IEnumerator GateUnlockVisualSequence(GameObject gateUnlockVfxPrefab)
     {
         AppConfig.Instance.AudioSystem.Play("Match");
         HOTween.From(_gateCheckIcon.transform, 0.5f, new TweenParms().Prop("localScale", new Vector3(2, 2), false).Ease(EaseType.EaseInCubic));
         yield return new WaitForSeconds(0.5f);
 
         AppConfig.Instance.AudioSystem.Play("LineBombExplode");
-        var particleSys = GameObject.Instantiate(gateUnlcockVfxPrefab) as GameObject;
-        particleSys.transform.parent = this.transform;
-        particleSys.transform.localPosition = gateUnlcockVfxPrefab.transform.localPosition + new Vector3(0, 200);
-        particleSys.transform.localScale = Vector3.one;
-        MonoSingleton<UIController>.Instance.DestroyWhenDoneEmitting(particleSys.GetComponent<ParticleSystem>());
+        var unlockVfx = GameObject.Instantiate(gateUnlockVfxPrefab) as GameObject;
+        unlockVfx.transform.parent = this.transform;
+        unlockVfx.transform.localPosition = gateUnlockVfxPrefab.transform.localPosition + new Vector3(0, 200);
+        unlockVfx.transform.localScale = Vector3.one;
+        MonoSingleton<UIController>.Instance.DestroyWhenDoneEmitting(unlockVfx.GetComponent<ParticleSystem>());
 
         yield return new WaitForSeconds(1f);
     }

@@ -100,7 +100,7 @@ public class GetMoreLivesPopup : ModalPopupBase, IBackButtonResponder
                                 {
                                     string title = Localization.Get("TXTID_SEND_REQUEST_FAIL_TITLE");
                                     string body = Localization.Get("TXTID_SEND_ASK_FOR_EXTRA_LIVES_FAILURE");
-                                    MonoSingleton<UIController>.Instance.GetWidget<GenericPopupWidget>().OpenPopup(title, body, false, (System.Action)null, true, delegate()
+                                    MonoSingleton<UIController>.Instance.GetWidget<GenericPopupWidget>().OpenPopup(title, body, false, null, true, delegate()
                                     {
                                         UIUtil.SetInteractiveUiElementsEnabled(this.gameObject, true);
                                     });
@@ -161,7 +161,7 @@ public class GetMoreLivesPopup : ModalPopupBase, IBackButtonResponder
 
                 string title = Localization.Get("TXTID_SEND_REQUEST_FAIL_TITLE");
                 string body = Localization.Get("TXTID_SEND_ASK_FOR_EXTRA_LIVES_FAILURE");
-                MonoSingleton<UIController>.Instance.GetWidget<GenericPopupWidget>().OpenPopup(title, body, false, (System.Action) null, true, delegate()
+                MonoSingleton<UIController>.Instance.GetWidget<GenericPopupWidget>().OpenPopup(title, body, false, null, true, delegate()
                 {
                     UIUtil.SetInteractiveUiElementsEnabled(this.gameObject, true);
                 });
