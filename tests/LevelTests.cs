@@ -111,7 +111,11 @@ public class LevelTests : World
 		PlayAMatch();
 		Assert.True(zombie.pathGridNodeCurrent.mGPos.mCol < startCol);	// a cell a move towards the hero
 
-		for (int move = 0; move < 10 && hero.IsAlive(); move++) PlayAMatch();
+		for (int move = 0; move < 10 && hero.currentHealth == hero.mHealthMax; move++) PlayAMatch();
+		Assert.Equal(hero.mHealthMax - 1, hero.currentHealth);	// a zombie's attack takes its damage, one health
+		Assert.Equal("GameControlStatePlaying", GameControl.Instance.CurrentStateName());
+
+		for (int move = 0; move < 20 && hero.IsAlive(); move++) PlayAMatch(true);	// away from the zombies, so they live to attack
 
 		Assert.False(hero.IsAlive());
 		Assert.Equal(0, hero.currentHealth);
@@ -326,13 +330,14 @@ public class LevelTests : World
 		EngineLoop.Frames(40);
 	}
 
-	// The first swap that makes a run, once the board has settled (and reshuffled, when no swap was left).
-	static void PlayAMatch()
+	// The first swap that makes a run (or the last, from the top rows), once the board has settled (and reshuffled, when no swap was left).
+	static void PlayAMatch(bool fromTop = false)
 	{
 		for (int i = 0; i < 300 && !(Board.statusTilesSettled && MatchingSwaps(Colors()).Count > 0); i++) EngineLoop.Frame();
 		if (GameControl.Instance.CurrentStateName() != "GameControlStatePlaying") return;
-		Assert.True(MatchingSwaps(Colors()).Count > 0, "no swap on\n" + LevelScene.ShowBoard() + " settled " + Board.statusTilesSettled);
-		Drag(MatchingSwaps(Colors())[0]);
+		List<int[]> swaps = MatchingSwaps(Colors());
+		Assert.True(swaps.Count > 0, "no swap on\n" + LevelScene.ShowBoard() + " settled " + Board.statusTilesSettled);
+		Drag(swaps[fromTop ? swaps.Count - 1 : 0]);
 	}
 
 	static void Tap(int col, int row)

@@ -41,7 +41,8 @@ public class ActorStateEnemyAttack : ActorStateMoveToPos
         else if (mAttackTracker.CanTakeAction() == true)
         {
             enemy.mAnimSequencer.TriggerBool("DoAttack", true, GameAnimSequencer.Mode.Default);
-            enemy.mTargetActor.Kill();
+            enemy.mTargetActor.ChangeHealth(-Mathf.RoundToInt(enemy.mDamageAttack));
+            enemy.MarkHasTakenAction();
             mAttackTracker.MarkHasTakenAction();
         }
     }
