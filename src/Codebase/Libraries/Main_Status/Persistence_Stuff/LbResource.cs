@@ -44,7 +44,7 @@ public class LbResource : MonoBehaviour
 
 	// required for the Resources model to work
 	protected static List<LbPersistentDataTable>		mPDTList = new List<LbPersistentDataTable>();
-	protected static JsonSerializerSettings				mJsonSettings = new JsonSerializerSettings();
+	protected static JsonSerializerSettings				mJsonSettings = new JsonSerializerSettings() { SerializationBinder = new GameTypesBinder() };
 
 
 	public static LbPersistentDataTable LoadPersistentDataTable(string name, ResourceType type = ResourceType.AssetData)
@@ -416,6 +416,38 @@ public class LbResource : MonoBehaviour
 	}
 
 	// internals
+
+	// the type names in a file may only name the game's own types, and the values and collections that hold them
+	protected class GameTypesBinder : Newtonsoft.Json.Serialization.DefaultSerializationBinder
+	{
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = base.BindToType(assemblyName, typeName);
+			if (!IsGameType(type))
+			{
+				throw new JsonSerializationException("Type " + typeName + " is not one of the game's types");
+			}
+			return type;
+		}
+
+		static bool IsGameType(Type type)
+		{
+			if (type.IsArray)
+			{
+				return IsGameType(type.GetElementType());
+			}
+			if (type.IsGenericType)
+			{
+				foreach (Type argument in type.GetGenericArguments())
+				{
+					if (!IsGameType(argument))   return false;
+				}
+				type = type.GetGenericTypeDefinition();
+			}
+			return type.Assembly == typeof(LbResource).Assembly || type.IsPrimitive || type == typeof(string) || type == typeof(object) || type.Namespace == "System.Collections.Generic";
+		}
+	}
+
 	private static UnityEngine.Object LoadUnityResourceFile(string filename, LoadingMode mode)
 	{
 		UnityEngine.Object asset = null;
